@@ -1,0 +1,18 @@
+using TorroVia.Chromium.Models;
+using TorroVia.Core.Enums;
+using TorroVia.Core.Interfaces;
+using TorroVia.Core.Models;
+using CytaLin.Commons.Interfaces;
+
+namespace TorroVia.Chromium.Models.Settings
+{
+    /// <summary>
+    /// Maps DoNotTrack to enable_do_not_track; unlike the others it defaults to false.
+    /// </summary>
+    public class ChromiumDoNotTrackSetting : BoolSettingBase
+    {
+        public ChromiumDoNotTrackSetting(ChromiumBrowserBase browser, ICytaLin log, ISetting parentSetting) : base(browser, parentSetting, log, SettingType.DoNotTrack, "enable_do_not_track", false)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace TorroVia.Core.Enums;
+
+/// <summary>
+/// Where backed-up data is stored.
+/// </summary>
+public enum BackupLocationType
+{
+    File,
+    Setting,
+}

@@ -1,0 +1,13 @@
+namespace TorroVia.Core.Enums;
+
+/// <summary>
+/// Supported browsers.
+/// </summary>
+public enum BrowserType
+{
+    GoogleChrome,
+    MozillaFirefox,
+    MicrosoftEdge,
+    Opera,
+    TOnline
+}

@@ -1,0 +1,10 @@
+namespace TorroVia.Core.Enums;
+
+/// <summary>
+/// Whether a cleanup keeps the folder itself.
+/// </summary>
+public enum FolderStrategyType
+{
+    DeleteFolderContentOnly,
+    DeleteFolderAndContent
+}

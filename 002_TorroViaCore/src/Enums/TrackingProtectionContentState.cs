@@ -1,0 +1,11 @@
+namespace TorroVia.Core.Enums;
+
+/// <summary>
+/// Where tracking content is blocked.
+/// </summary>
+public enum TrackingProtectionContentState
+{
+    Disabled,
+    Private,
+    All,
+}

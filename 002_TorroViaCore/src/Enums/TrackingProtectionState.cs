@@ -1,0 +1,11 @@
+namespace TorroVia.Core.Enums;
+
+/// <summary>
+/// Overall tracking protection level.
+/// </summary>
+public enum TrackingProtectionState
+{
+    Standard,
+    Strict,
+    Custom
+}

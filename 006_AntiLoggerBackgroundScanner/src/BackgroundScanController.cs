@@ -1,0 +1,87 @@
+using System;
+using System.Threading;
+using System.Collections.Generic;
+using AbCommons.Models;
+using AbLog.Commons.Interfaces;
+using AntiLoggerGlobal.Models;
+using static AntiLoggerScanner.Delegates.ScanDelegates;
+
+namespace AntiLoggerBackgroundScanner
+{
+    public class BackgroundScanController
+    {
+        public EntryFoundInBackground BackgroundScanFinished;
+        public ProgressUpdate UpdateBackgroundProgress;
+        private readonly AntiLoggerScanner.ScanController _scanController;
+        private readonly System.Timers.Timer _aTimer;
+        private readonly BackgroundScanConfiguration _config;
+        public List<ThreatEntry> Entries { get; set; }
+
+        public BackgroundScanController(AppInformation appInfo, IAbLog log, BackgroundScanConfiguration config)
+        {
+            // The scan controller is built before the null check below, so a null config throws
+            // NullReferenceException here rather than ArgumentNullException.
+            _scanController = new AntiLoggerScanner.ScanController(appInfo, log, config.Whitelist)
+            {
+                FoundEntry = DetectedEntry,
+                FinishScan = FinishScan,
+                UpdateProgress = UpdateProgress
+            };
+
+            _config = config ?? throw new ArgumentNullException("Background Scan Configuration is null");
+
+            Entries = new List<ThreatEntry>();
+            _aTimer = new System.Timers.Timer();
+            _aTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnTimedEvent);
+            // System.Timers.Timer.Interval is in milliseconds, so the TimeSpan's tick count is
+            // used directly as milliseconds; a zero or negative span falls back to 10000 ms.
+            _aTimer.Interval = config.ScanIntervall.Ticks <= 0 ? 10000 : config.ScanIntervall.Ticks;
+            _aTimer.Enabled = true;
+        }
+
+        private void UpdateProgress(int percent)
+        {
+            UpdateBackgroundProgress?.Invoke(percent);
+        }
+
+        public void Scan()
+        {
+            Entries.Clear();
+            // The timer is paused so a timed scan cannot start while this on-demand scan runs; it
+            // restarts only if GetThreats returns without throwing.
+            _aTimer.Stop();
+            _scanController.GetThreats(_config.IncludeLoggers, _config.IncludeClipboard, _config.IncludeCertificates);
+            _aTimer.Start();
+        }
+
+        public void CancelBackgroundScan()
+        {
+            _scanController.CancelScan();
+        }
+
+        private void FinishScan()
+        {
+            BackgroundScanFinished?.Invoke(Entries);
+        }
+
+        private void DetectedEntry(ThreatEntry entry)
+        {
+            Entries.Add(entry);
+        }
+
+        private void OnTimedEvent(Object sender, System.Timers.ElapsedEventArgs e)
+        {
+            // Timed scans do not clear Entries, so results from earlier timed scans stay in the
+            // list reported by FinishScan.
+            _scanController.GetThreats(_config.IncludeLoggers, _config.IncludeClipboard, _config.IncludeCertificates);
+        }
+
+        public void StopTimer()
+        {
+            // After Close and Dispose the timer cannot be restarted; a later Scan call would fail
+            // at Start.
+            _aTimer.Close();
+            _aTimer.Dispose();
+        }
+    }
+}

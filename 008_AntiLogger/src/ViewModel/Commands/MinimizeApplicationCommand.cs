@@ -1,0 +1,40 @@
+using AntiLogger.Model.Mediator;
+using System;
+using System.Windows;
+using System.Windows.Input;
+
+namespace AntiLogger.ViewModel.Commands
+{
+    /// <summary>
+    /// Behaviour for minimizing the application
+    /// </summary>
+    public class MinimizeApplicationCommand : ICommand
+    {
+        /// <summary>
+        /// Minimize the Application, but not to tray.
+        /// Just minimize
+        /// </summary>
+        /// <param name="parameter"></param>
+        public void Execute(object parameter)
+        {
+            // Only the window state changes; the window stays in the taskbar and the tray icon is
+            // not touched.
+            Application.Current.MainWindow.WindowState = WindowState.Minimized;
+
+            if (this.CanExecuteChanged != null)
+            {
+                // Raising this after minimizing lets bound controls requery and disable
+                // themselves, since CanExecute is now false.
+                this.CanExecuteChanged(this, EventArgs.Empty);
+            }
+        }
+        public bool CanExecute(object parameter)
+        {
+            // False while minimized; WPF only rechecks this when CanExecuteChanged fires or
+            // commands are requeried.
+            return Application.Current.MainWindow.WindowState != WindowState.Minimized ? true : false;
+        }
+
+        public event EventHandler CanExecuteChanged;
+    }
+}
