@@ -10,7 +10,7 @@ using TorroVia.Core.Models.Cleaning;
 using TorroVia.Core.Models.Cookies;
 using TorroVia.Core.Models.Extensions;
 using TorroVia.Core.Service;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 using Microsoft.Win32;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -41,7 +41,7 @@ namespace TorroVia.Chromium.Models
         protected List<IBackupStrategy> _backupStrategies;
         protected List<ICleaningStrategy> _cleaningStrategies;
 
-        protected ChromiumBrowserBase(ICytaLin log, BrowserStorageService storageService, RecommendationService recommendationService, IAppSettings appSettings, BrowserType browserType, string defaultProcessName, string defaultUserDataPathPart)
+        protected ChromiumBrowserBase(IAbLog log, BrowserStorageService storageService, RecommendationService recommendationService, IAppSettings appSettings, BrowserType browserType, string defaultProcessName, string defaultUserDataPathPart)
             : base(log, storageService, recommendationService, appSettings, browserType, defaultProcessName, defaultUserDataPathPart)
         {
             // Runs during base construction, so _executablePath must already be set by the base
@@ -165,7 +165,7 @@ namespace TorroVia.Chromium.Models
         /// The profile folder name doubles as its key in info_cache; it is marked default when it
         /// matches profile.last_used. Opera profiles read extensions from opsettings.
         /// </summary>
-        protected virtual IProfile GetChromiumProfileFromJson(string name, string lastUsedProfile, ICytaLin log)
+        protected virtual IProfile GetChromiumProfileFromJson(string name, string lastUsedProfile, IAbLog log)
         {
             return new ChromiumProfile(
                 name,

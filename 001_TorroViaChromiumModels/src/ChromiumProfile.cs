@@ -2,7 +2,7 @@ using TorroVia.Core.Enums;
 using TorroVia.Core.Interfaces;
 using TorroVia.Core.Models.Cookies;
 using TorroVia.Core.Models.Extensions;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 using System.Collections.Generic;
 
 namespace TorroVia.Chromium.Models
@@ -26,7 +26,7 @@ namespace TorroVia.Chromium.Models
         public ICookieInformationProvider CookieProvider { get; }
         public IExtensionInfoProvider ExtensionInfoProvider { get; }
 
-        public ChromiumProfile(string name, string fullPath, BrowserType browserType, bool isDefault, ICytaLin log, bool operaSettings)
+        public ChromiumProfile(string name, string fullPath, BrowserType browserType, bool isDefault, IAbLog log, bool operaSettings)
         {
             _browserType = browserType;
             Name = name;

@@ -1,5 +1,5 @@
 using TorroVia.Core.Models.Cookies;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 using System.IO;
 
 namespace TorroVia.Chromium.Models
@@ -10,7 +10,7 @@ namespace TorroVia.Chromium.Models
     /// </summary>
     public class ChromiumProfileCookieProvider : SqliteBasedProfileCookieProvider
     {
-        public ChromiumProfileCookieProvider(string profilePath, ICytaLin log) :
+        public ChromiumProfileCookieProvider(string profilePath, IAbLog log) :
             base(
                 Path.Combine(profilePath, @"Network\Cookies"),
                 "cookies",

@@ -2,7 +2,7 @@ using TorroVia.Chromium.Models.Settings;
 using TorroVia.Core.Enums;
 using TorroVia.Core.Interfaces;
 using TorroVia.Core.Models.Extensions;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 using System.Collections.Generic;
 using System.IO;
 
@@ -16,13 +16,13 @@ namespace TorroVia.Chromium.Models
     {
         protected const string _preferenceFileName = "Preferences";
 
-        private readonly ICytaLin _log;
+        private readonly IAbLog _log;
         private readonly bool _operaSettings;
         private readonly ISettingFile _prefs;
 
         private readonly BrowserType _browserType;
 
-        public ChromiumProfileExtensionInfoProvider(string profilePath, BrowserType browserType, ICytaLin log, bool operaSettings)
+        public ChromiumProfileExtensionInfoProvider(string profilePath, BrowserType browserType, IAbLog log, bool operaSettings)
         {
             _browserType = browserType;
             _log = log;

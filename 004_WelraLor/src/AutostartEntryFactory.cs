@@ -2,7 +2,7 @@ using System;
 using WelraLor.Enum;
 using WelraLor.Interface;
 using WelraLor.Model;
-using AlbeLix.Models;
+using AbCommons.Models;
 
 namespace WelraLor
 {

@@ -2,7 +2,7 @@ using TorroVia.Chromium.Models;
 using TorroVia.Core.Enums;
 using TorroVia.Core.Interfaces;
 using TorroVia.Core.Models.Cleaning;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 using System.Collections.Generic;
 
 namespace TorroVia.Chromium.Models.Cleaning
@@ -42,7 +42,7 @@ namespace TorroVia.Chromium.Models.Cleaning
 
         #endregion File/ Folder Data
 
-        public ChromiumCacheCleaningStrategy(ChromiumBrowserBase browser, ICytaLin log) : base(browser, CleaningDataType.Cache, log)
+        public ChromiumCacheCleaningStrategy(ChromiumBrowserBase browser, IAbLog log) : base(browser, CleaningDataType.Cache, log)
         {
         }
 

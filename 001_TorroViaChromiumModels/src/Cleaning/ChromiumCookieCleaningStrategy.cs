@@ -3,7 +3,7 @@ using TorroVia.Core.Enums;
 using TorroVia.Core.Helper;
 using TorroVia.Core.Interfaces;
 using TorroVia.Core.Models.Cleaning;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 using System.Collections.Generic;
 
 namespace TorroVia.Chromium.Models.Cleaning
@@ -24,7 +24,7 @@ namespace TorroVia.Chromium.Models.Cleaning
             new (file:@"Network\Cookies", table: "cookies", whereClauseFormatter: GetCookieWhereClause)
         };
 
-        public ChromiumCookieCleaningStrategy(ChromiumBrowserBase browser, ICytaLin log, IAppSettings appSettings) : base(browser, CleaningDataType.Cookies, _profileCookieTables, log)
+        public ChromiumCookieCleaningStrategy(ChromiumBrowserBase browser, IAbLog log, IAppSettings appSettings) : base(browser, CleaningDataType.Cookies, _profileCookieTables, log)
         {
             _appSettings = appSettings;
         }

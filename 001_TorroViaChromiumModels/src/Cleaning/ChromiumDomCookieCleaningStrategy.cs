@@ -1,7 +1,7 @@
 using TorroVia.Chromium.Models;
 using TorroVia.Core.Enums;
 using TorroVia.Core.Models.Cleaning;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 
 namespace TorroVia.Chromium.Models.Cleaning
 {
@@ -20,7 +20,7 @@ namespace TorroVia.Chromium.Models.Cleaning
 
         #endregion File/ Folder Data
 
-        public ChromiumDomCookieCleaningStrategy(ChromiumBrowserBase browser, ICytaLin log) :
+        public ChromiumDomCookieCleaningStrategy(ChromiumBrowserBase browser, IAbLog log) :
             base(browser, CleaningDataType.DomCookies, _folders, log)
         { }
     }

@@ -2,7 +2,7 @@ using TorroVia.Chromium.Models;
 using TorroVia.Core.Enums;
 using TorroVia.Core.Interfaces;
 using TorroVia.Core.Models.Cleaning;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 using System.Collections.Generic;
 using System.IO;
 
@@ -35,7 +35,7 @@ namespace TorroVia.Chromium.Models.Cleaning
 
         #endregion File/ Folder/ CleaningTable Data
 
-        public ChromiumSiteDataCleaningStrategy(ChromiumBrowserBase browser, ICytaLin log) : base(browser, CleaningDataType.SiteData, log)
+        public ChromiumSiteDataCleaningStrategy(ChromiumBrowserBase browser, IAbLog log) : base(browser, CleaningDataType.SiteData, log)
         {
         }
 

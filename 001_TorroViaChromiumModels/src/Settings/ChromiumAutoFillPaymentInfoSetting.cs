@@ -2,7 +2,7 @@ using TorroVia.Chromium.Models;
 using TorroVia.Core.Enums;
 using TorroVia.Core.Interfaces;
 using TorroVia.Core.Models;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 
 namespace TorroVia.Chromium.Models.Settings
 {
@@ -12,7 +12,7 @@ namespace TorroVia.Chromium.Models.Settings
     /// </summary>
     public class ChromiumAutoFillPaymentInfoSetting : BoolSettingBase
     {
-        public ChromiumAutoFillPaymentInfoSetting(ChromiumBrowserBase browser, ICytaLin log, ISetting parentSetting) : base(browser, parentSetting, log, SettingType.AutoFillPaymentInfo, "autofill.credit_card_enabled", true)
+        public ChromiumAutoFillPaymentInfoSetting(ChromiumBrowserBase browser, IAbLog log, ISetting parentSetting) : base(browser, parentSetting, log, SettingType.AutoFillPaymentInfo, "autofill.credit_card_enabled", true)
         {
         }
     }

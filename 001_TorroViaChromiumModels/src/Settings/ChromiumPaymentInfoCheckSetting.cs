@@ -2,7 +2,7 @@ using TorroVia.Chromium.Models;
 using TorroVia.Core.Enums;
 using TorroVia.Core.Interfaces;
 using TorroVia.Core.Models;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 
 namespace TorroVia.Chromium.Models.Settings
 {
@@ -12,7 +12,7 @@ namespace TorroVia.Chromium.Models.Settings
     /// </summary>
     public class ChromiumPaymentInfoCheckSetting : BoolSettingBase
     {
-        public ChromiumPaymentInfoCheckSetting(IBrowser browser, ICytaLin log, ISetting parentSetting) : base(browser, parentSetting, log, SettingType.PaymentInfoCheck, "payments.can_make_payment_enabled", true)
+        public ChromiumPaymentInfoCheckSetting(IBrowser browser, IAbLog log, ISetting parentSetting) : base(browser, parentSetting, log, SettingType.PaymentInfoCheck, "payments.can_make_payment_enabled", true)
         {
         }
     }

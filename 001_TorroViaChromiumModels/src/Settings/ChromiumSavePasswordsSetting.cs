@@ -2,7 +2,7 @@ using TorroVia.Chromium.Models;
 using TorroVia.Core.Enums;
 using TorroVia.Core.Interfaces;
 using TorroVia.Core.Models;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 
 namespace TorroVia.Chromium.Models.Settings
 {
@@ -11,7 +11,7 @@ namespace TorroVia.Chromium.Models.Settings
     /// </summary>
     public class ChromiumSavePasswordsSetting : BoolSettingBase
     {
-        public ChromiumSavePasswordsSetting(ChromiumBrowserBase browser, ICytaLin log, ISetting parentSetting) : base(browser, parentSetting, log, SettingType.SavePasswords, "credentials_enable_service", true)
+        public ChromiumSavePasswordsSetting(ChromiumBrowserBase browser, IAbLog log, ISetting parentSetting) : base(browser, parentSetting, log, SettingType.SavePasswords, "credentials_enable_service", true)
         {
         }
     }

@@ -1,4 +1,4 @@
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 using TorroVia.Core.Models;
 
 namespace TorroVia.Chromium.Models.Settings
@@ -9,7 +9,7 @@ namespace TorroVia.Chromium.Models.Settings
     public class ChromiumSettingFile : JsonSettingFile
     {
        
-        public ChromiumSettingFile(string fullPath, ICytaLin log) : base(fullPath, log)
+        public ChromiumSettingFile(string fullPath, IAbLog log) : base(fullPath, log)
         {
         }
     }

@@ -1,13 +1,13 @@
 using System;
-using AlbeLix.Helper;
+using AbCommons.Helper;
 using Microsoft.Win32;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 
 namespace TorroVia.Core.Helper
 {
     public static class ExternalBrowserHelper
     {
-        public static string GetSystemDefaultBrowserExecutablePath(ICytaLin log)
+        public static string GetSystemDefaultBrowserExecutablePath(IAbLog log)
         {
             string result = String.Empty;
 
@@ -46,7 +46,7 @@ namespace TorroVia.Core.Helper
             return result;
         }
 
-        public static bool IsOldMicrosoftEdgeInstalled(ICytaLin log, bool enableLogging)
+        public static bool IsOldMicrosoftEdgeInstalled(IAbLog log, bool enableLogging)
         {
             if (enableLogging)
             {

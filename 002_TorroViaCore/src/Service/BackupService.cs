@@ -5,7 +5,7 @@ using TorroVia.Core.Endpoint;
 using TorroVia.Core.Helper;
 using TorroVia.Core.Interfaces;
 using TorroVia.Core.Models.Backup;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 using Ionic.Zip;
 
 namespace TorroVia.Core.Service
@@ -21,9 +21,9 @@ namespace TorroVia.Core.Service
 
         private readonly int _maxBackups;
 
-        private readonly ICytaLin _log;
+        private readonly IAbLog _log;
 
-        public BackupService(BackupEndpoint backupEndpoint, int maxBackups, ICytaLin log)
+        public BackupService(BackupEndpoint backupEndpoint, int maxBackups, IAbLog log)
         {
             _backupEndpoint = backupEndpoint;
             _maxBackups = maxBackups;

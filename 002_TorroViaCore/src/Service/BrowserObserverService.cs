@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Timers;
 using TorroVia.Core.Enums;
 using TorroVia.Core.Interfaces;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 
 namespace TorroVia.Core.Service
 {
@@ -13,7 +13,7 @@ namespace TorroVia.Core.Service
     /// </summary>
     public class BrowserObserverService
     {
-        private readonly ICytaLin _log;
+        private readonly IAbLog _log;
         
         public delegate void BrowserTypeDelegate(BrowserType browserType);
         public event BrowserTypeDelegate OnBrowserActive;
@@ -25,7 +25,7 @@ namespace TorroVia.Core.Service
 
         private readonly List<IBrowser> _browsers;
 
-        public BrowserObserverService(ICytaLin log, List<IBrowser> browsers)
+        public BrowserObserverService(IAbLog log, List<IBrowser> browsers)
         {
             _log = log;
             _browsers = browsers;

@@ -6,7 +6,7 @@ using TorroVia.Core.Enums;
 using TorroVia.Core.Helper;
 using TorroVia.Core.Interfaces;
 using TorroVia.Core.Models.Storage;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 
 namespace TorroVia.Core.Service
 {
@@ -16,7 +16,7 @@ namespace TorroVia.Core.Service
     /// </summary>
     public class CookieStatisticsService
     {
-        private readonly ICytaLin _log;
+        private readonly IAbLog _log;
         /// <summary>
         /// Static, so all instances serialize their file reads and read-modify-writes, even through
         /// different endpoints.
@@ -29,7 +29,7 @@ namespace TorroVia.Core.Service
         private readonly Dictionary<BrowserType, Dictionary<string, int>> _cookieDeletionCountByDateCache =
             new Dictionary<BrowserType, Dictionary<string, int>>();
 
-        public CookieStatisticsService(ICytaLin log, StorageEndpoint<CookieStatisticsStorage> storageEndpoint)
+        public CookieStatisticsService(IAbLog log, StorageEndpoint<CookieStatisticsStorage> storageEndpoint)
         {
             _log = log;
             _storageEndpoint = storageEndpoint;

@@ -3,8 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Security;
 using WelraLor.Interface;
-using AlbeLix.Helper;
-using AlbeLix.Models;
+using AbCommons.Helper;
+using AbCommons.Models;
 
 namespace WelraLor.Model
 {

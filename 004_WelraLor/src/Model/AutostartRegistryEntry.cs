@@ -1,8 +1,8 @@
 using System;
 using System.Security;
 using WelraLor.Interface;
-using AlbeLix.Helper;
-using AlbeLix.Models;
+using AbCommons.Helper;
+using AbCommons.Models;
 using Microsoft.Win32;
 
 namespace WelraLor.Model

@@ -2,8 +2,8 @@ using System;
 using System.Security;
 using WelraLor.Enum;
 using WelraLor.Interface;
-using AlbeLix.Helper;
-using AlbeLix.Models;
+using AbCommons.Helper;
+using AbCommons.Models;
 
 namespace WelraLor.Model
 {

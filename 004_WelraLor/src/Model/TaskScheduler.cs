@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using WelraLor.Enum;
 using WelraLor.Interface;
 using WelraLor.Model.TimeTriggers;
-using AlbeLix.Helper;
+using AbCommons.Helper;
 using Microsoft.Win32.TaskScheduler;
 using Action = Microsoft.Win32.TaskScheduler.Action;
 using DaysOfTheWeek = Microsoft.Win32.TaskScheduler.DaysOfTheWeek;

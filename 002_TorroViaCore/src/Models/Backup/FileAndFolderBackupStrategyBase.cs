@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using TorroVia.Core.Enums;
 using TorroVia.Core.Interfaces;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 
 namespace TorroVia.Core.Models.Backup
 {
@@ -13,7 +13,7 @@ namespace TorroVia.Core.Models.Backup
     {
         private readonly string[] _folderNames;
 
-        public FileAndFolderBackupStrategyBase(BackupDataType backupDataType, string[] fileNames, string[] folderNames, ICytaLin log) : base(backupDataType, fileNames, log)
+        public FileAndFolderBackupStrategyBase(BackupDataType backupDataType, string[] fileNames, string[] folderNames, IAbLog log) : base(backupDataType, fileNames, log)
         {
             _folderNames = folderNames;
         }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using TorroVia.Core.Enums;
 using TorroVia.Core.Interfaces;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 
 namespace TorroVia.Core.Models.Backup
 {
@@ -13,11 +13,11 @@ namespace TorroVia.Core.Models.Backup
     public abstract class FileBackupStrategyBase : IBackupStrategy
     {
         protected readonly BackupDataType _backupDataType;
-        protected readonly ICytaLin _log;
+        protected readonly IAbLog _log;
 
         protected readonly string[] _fileNames;
 
-        public FileBackupStrategyBase(BackupDataType backupDataType, string[] fileNames, ICytaLin log)
+        public FileBackupStrategyBase(BackupDataType backupDataType, string[] fileNames, IAbLog log)
         {
             _fileNames = fileNames;
             _backupDataType = backupDataType;

@@ -4,7 +4,7 @@ using System.IO;
 using TorroVia.Core.Enums;
 using TorroVia.Core.Helper;
 using TorroVia.Core.Interfaces;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 
 namespace TorroVia.Core.Models.Cleaning
 {
@@ -16,7 +16,7 @@ namespace TorroVia.Core.Models.Cleaning
     {
         protected readonly FolderStrategy[] _folderStrategies;
 
-        public FolderCleaningStrategy(IBrowser browser, CleaningDataType cleaningDataType, FolderStrategy[] folderStrategies, ICytaLin log) : base(browser, cleaningDataType, log)
+        public FolderCleaningStrategy(IBrowser browser, CleaningDataType cleaningDataType, FolderStrategy[] folderStrategies, IAbLog log) : base(browser, cleaningDataType, log)
         {
             _folderStrategies = folderStrategies;
         }
@@ -100,7 +100,7 @@ namespace TorroVia.Core.Models.Cleaning
                     throw new ArgumentOutOfRangeException(nameof(folderStrategyType), "Invalid FolderStrategyType used");
             }
         }
-        public static bool ClearFolder(string fullFolderPath, FolderStrategyType folderStrategyType, ICytaLin log)
+        public static bool ClearFolder(string fullFolderPath, FolderStrategyType folderStrategyType, IAbLog log)
         {
             // Nothing to clear if the folder is missing, which counts as success.
             if (!Directory.Exists(fullFolderPath))

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TorroVia.Core.Enums;
 using TorroVia.Core.Interfaces;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 
 namespace TorroVia.Core.Models.Cleaning
 {
@@ -14,7 +14,7 @@ namespace TorroVia.Core.Models.Cleaning
     {
         private readonly List<ICleaningStrategy> _cleaningStrategies = new List<ICleaningStrategy>();
 
-        protected MultiCleaningStrategy(IBrowser browser, CleaningDataType cleaningDataType, ICytaLin log) : base(browser, cleaningDataType, log)
+        protected MultiCleaningStrategy(IBrowser browser, CleaningDataType cleaningDataType, IAbLog log) : base(browser, cleaningDataType, log)
         {
             // Runs during base construction, before any derived constructor body, so overrides
             // must not rely on derived fields being set.

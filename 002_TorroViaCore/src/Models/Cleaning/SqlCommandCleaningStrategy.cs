@@ -3,7 +3,7 @@ using System.IO;
 using TorroVia.Core.Enums;
 using TorroVia.Core.Helper;
 using TorroVia.Core.Interfaces;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 
 namespace TorroVia.Core.Models.Cleaning
 {
@@ -16,7 +16,7 @@ namespace TorroVia.Core.Models.Cleaning
         public delegate void InitCleaningCommands(List<CleaningCommand> cleaningCommands, IBrowser browser); 
         
         private readonly List<CleaningCommand> _cleaningCommands = new List<CleaningCommand>();
-        public SqlCommandCleaningStrategy(IBrowser browser, CleaningDataType cleaningDataType, InitCleaningCommands initCleaningCommands, ICytaLin log) : base(browser, cleaningDataType, log)
+        public SqlCommandCleaningStrategy(IBrowser browser, CleaningDataType cleaningDataType, InitCleaningCommands initCleaningCommands, IAbLog log) : base(browser, cleaningDataType, log)
         {
             // The delegate fills the command list once, at construction.
             initCleaningCommands(_cleaningCommands, browser);

@@ -3,7 +3,7 @@ using System.IO;
 using TorroVia.Core.Enums;
 using TorroVia.Core.Helper;
 using TorroVia.Core.Interfaces;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 
 namespace TorroVia.Core.Models.Cleaning
 {
@@ -14,7 +14,7 @@ namespace TorroVia.Core.Models.Cleaning
     public class TableCleaningStrategy : CleaningStrategyBase
     {
         protected readonly CleaningTable[] _tables;
-        public TableCleaningStrategy(IBrowser browser, CleaningDataType cleaningDataType, CleaningTable[] cleaningTables, ICytaLin log) : base(browser, cleaningDataType, log)
+        public TableCleaningStrategy(IBrowser browser, CleaningDataType cleaningDataType, CleaningTable[] cleaningTables, IAbLog log) : base(browser, cleaningDataType, log)
         {
             _tables = cleaningTables;
         }

@@ -2,8 +2,7 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using AlbeLix.Helper;
-using Artefact.Command;
+using AbCommons.Helper;
 using LottieSharp;
 
 namespace AntiLogger.View.Views

@@ -3,8 +3,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using AlbeLix.Helper;
-using Artefact.Command;
+using AbCommons.Helper;
 using LottieSharp;
 
 namespace AntiLogger.View.Views

@@ -3,7 +3,6 @@ using System.Windows;
 using AbCommons.Helper;
 using AbDefault.Model.TrialScreen;
 using AbDefault.View.Controls.TrialScreen;
-using AbLanguage.Lib;
 
 namespace AntiLogger.View.Windows;
 

@@ -2,7 +2,6 @@ using AbCommons.Commands;
 using AbCommons.Helper;
 using AbCommons.ViewModels;
 using AbDefault;
-using AbLanguage.ViewModel;
 using AntiLogger.Helper;
 using AntiLogger.Model.Mediator;
 using AntiLoggerGlobal.Models;
