@@ -55,5 +55,8 @@ namespace TorroVia.Chromium.Models.Cleaning
             cleaningStrategies.Add(new BrowserFileCleaningStrategy(_browser, CleaningDataType, _browserFiles, (_browser as ChromiumBrowserBase).ProfilesPath, _log));
             cleaningStrategies.Add(new BrowserFolderCleaningStrategy(_browser, CleaningDataType, _browserFolders, (_browser as ChromiumBrowserBase).ProfilesPath, _log));
         }
+
+        // Only cookie entries are ever listed for deletion; these parts have none to list.
+        public override IEnumerable<string> GetToBeDeletedEntries(string columnName) => System.Array.Empty<string>();
     }
 }

@@ -21,7 +21,7 @@ namespace TorroVia.Chromium.Models.Cleaning
         #endregion File/ Folder Data
 
         public ChromiumDomCookieCleaningStrategy(ChromiumBrowserBase browser, IAbLog log) :
-            base(browser, CleaningDataType.DomCookies, _folders, log)
+            base(browser, CleaningDataType.DomCookie, _folders, log)
         { }
     }
 }

@@ -44,5 +44,8 @@ namespace TorroVia.Chromium.Models.Cleaning
             cleaningStrategies.Add(new FolderCleaningStrategy(_browser, CleaningDataType, _folderStrategies, _log));
             cleaningStrategies.Add(new TableCleaningStrategy(_browser, CleaningDataType, _cleaningTables, _log));
         }
+
+        // Only cookie entries are ever listed for deletion; these parts have none to list.
+        public override IEnumerable<string> GetToBeDeletedEntries(string columnName) => System.Array.Empty<string>();
     }
 }

@@ -6,5 +6,6 @@ namespace TorroVia.Core.Enums;
 public enum FolderStrategyType
 {
     DeleteFolderContentOnly,
-    DeleteFolderAndContent
+    DeleteFolderAndContent,
+    Contents = DeleteFolderContentOnly
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using TorroVia.Core.Enums;
 using TorroVia.Core.Interfaces;
 using AbLog.Commons.Interfaces;

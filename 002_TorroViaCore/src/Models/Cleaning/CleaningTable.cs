@@ -11,13 +11,13 @@ namespace TorroVia.Core.Models.Cleaning
         public string TableName { get; }
         public Func<string> WhereClauseProvider { get; }
 
-        public CleaningTable(string databaseName, string tablename, Func<string> whereClausePovider = null)
+        public CleaningTable(string file, string table, Func<string> whereClauseFormatter = null)
         {
-            DatabaseName = databaseName;
-            TableName = tablename;
+            DatabaseName = file;
+            TableName = table;
             // The provider is a function, so the condition is built when it is called, not at
             // construction.
-            WhereClauseProvider = whereClausePovider;
+            WhereClauseProvider = whereClauseFormatter;
         }
     }
 }

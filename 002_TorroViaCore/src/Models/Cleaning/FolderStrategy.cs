@@ -12,10 +12,10 @@ namespace TorroVia.Core.Models.Cleaning
         
         public FolderStrategyType FolderStrategyType { get; set; }
         
-        public FolderStrategy(string folderName, FolderStrategyType folderStrategyType)
+        public FolderStrategy(string name, FolderStrategyType type = FolderStrategyType.DeleteFolderContentOnly)
         {
-            FolderName = folderName;
-            FolderStrategyType = folderStrategyType;
+            FolderName = name;
+            FolderStrategyType = type;
         }
     }
 }
