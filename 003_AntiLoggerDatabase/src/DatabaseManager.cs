@@ -37,7 +37,7 @@ namespace AntiLoggerDatabase
         }
 
         //Function for getting service information from database
-        public List<DbServiceInfo> GetServiceFromDatabase(string name, string origin)
+        public List<DbServiceInfo> GetServiceFromDatabase(string name, string origin = null)
         {
             // Each lookup opens its own connection and closes it before returning.
             ConnectToDatabase();
