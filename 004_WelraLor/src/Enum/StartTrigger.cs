@@ -1,0 +1,10 @@
+namespace WelraLor.Enum
+{
+    /// <summary>When an autostart entry starts the program.</summary>
+    public enum StartTrigger
+    {
+        UserLogin,
+        Boot,
+        TimeBased
+    }
+}
