@@ -45,7 +45,7 @@ namespace AntiLoggerNetwork
 
                     webClient.Credentials = CredentialCache.DefaultCredentials;
                     webClient.Proxy = proxy;
-                    downloadString = webClient.DownloadString(_whitelistUrl);
+                    downloadString = webClient.DownloadString(WhitelistServerSetting.Resolve(_whitelistUrl));
                 }
             }
             catch (WebException ex)

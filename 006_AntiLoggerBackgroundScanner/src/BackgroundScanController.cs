@@ -33,9 +33,9 @@ namespace AntiLoggerBackgroundScanner
             Entries = new List<ThreatEntry>();
             _aTimer = new System.Timers.Timer();
             _aTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnTimedEvent);
-            // System.Timers.Timer.Interval is in milliseconds, so the TimeSpan's tick count is
-            // used directly as milliseconds; a zero or negative span falls back to 10000 ms.
-            _aTimer.Interval = config.ScanIntervall.Ticks <= 0 ? 10000 : config.ScanIntervall.Ticks;
+            // System.Timers.Timer.Interval is in milliseconds; a zero or negative span falls back
+            // to 10000 ms.
+            _aTimer.Interval = config.ScanIntervall.Ticks <= 0 ? 10000 : config.ScanIntervall.TotalMilliseconds;
             _aTimer.Enabled = true;
         }
 

@@ -108,8 +108,9 @@ namespace AntiLoggerScanner
 
                             if (token.IsCancellationRequested)
                             {
-                                // A cancelled scan returns without calling FinishScan, so the
-                                // controller's "extension scan running" flag stays set.
+                                // A cancelled scan reports finishing too, so the controller's
+                                // "extension scan running" flag is cleared.
+                                FinishScan(_serviceType);
                                 return;
                             }
 
@@ -118,6 +119,7 @@ namespace AntiLoggerScanner
                             {
                                 if (token.IsCancellationRequested)
                                 {
+                                    FinishScan(_serviceType);
                                     return;
                                 }
 
@@ -130,6 +132,7 @@ namespace AntiLoggerScanner
                                     {
                                         if (token.IsCancellationRequested)
                                         {
+                                            FinishScan(_serviceType);
                                             return;
                                         }
 
