@@ -166,7 +166,7 @@ namespace AntiLogger.ViewModel.ViewModels{
                     throw new NullReferenceException((string)App.Current.Resources["AntiLogger.Messages.Errors.Notifications.NullNotification"]);
                 }
 
-                string id = notification.Id;
+                Guid id = notification.Id;
                 _dispatcher.Invoke(new Action(() => {
                     if (Notifications.Count == 0 || Notifications.All(x => x.Id != notification.Id)) {
                         Notifications.Add(notification);
