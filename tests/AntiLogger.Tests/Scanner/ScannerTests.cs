@@ -63,7 +63,7 @@ namespace AntiLogger.Tests.Scanner
         }
 
         [Fact]
-        public void ProcessScanFinishesOnceAfterACancelAndSkipsTheProgramsOwnProcess()
+        public async System.Threading.Tasks.Task ProcessScanFinishesOnceAfterACancelAndSkipsTheProgramsOwnProcess()
         {
             var progress = new List<int>();
             int finished = 0, singleFinished = 0, found = 0;
@@ -75,8 +75,8 @@ namespace AntiLogger.Tests.Scanner
                 FinishSingleScan = type => singleFinished++
             };
 
-            service.ScanProcesses(new CancellationToken(true), true, true, true).Wait();
-            service.ScanProcess(Process.GetCurrentProcess(), true, true, true).Wait();
+            await service.ScanProcesses(new CancellationToken(true), true, true, true);
+            await service.ScanProcess(Process.GetCurrentProcess(), true, true, true);
 
             Assert.Equal(new[] { 0 }, progress);
             Assert.Equal(1, finished);
