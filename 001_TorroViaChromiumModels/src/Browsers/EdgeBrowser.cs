@@ -11,12 +11,8 @@ namespace TorroVia.Edge.Models
     /// Microsoft Edge: installed under "Microsoft\Edge", with its profiles in
     /// %LOCALAPPDATA%\Microsoft\Edge\User Data.
     /// </summary>
-    public class EdgeBrowser : ChromiumBrowserBase
+    public class EdgeBrowser : ChromiumDesktopBrowser
     {
-        private static readonly string[] _uninstallKeyNames = { "Microsoft Edge" };
-
-        private List<ISetting> _settings;
-
         public EdgeBrowser(IAbLog log) : this(log, null, null, null)
         {
         }
@@ -24,26 +20,13 @@ namespace TorroVia.Edge.Models
         public EdgeBrowser(IAbLog log, BrowserStorageService storageService, RecommendationService recommendationService, IAppSettings appSettings)
             : base(log, storageService, recommendationService, appSettings, BrowserType.MicrosoftEdge, "msedge", @"Microsoft\Edge\User Data")
         {
-            InitCleaningStrategies();
-            InitBackupStrategies();
         }
 
         public override string BrowserDownloadUrl => "https://www.microsoft.com/edge";
 
-        public override IEnumerable<ISetting> GetAllSettings() => _settings ??= ChromiumBrowserDefaults.CreateSettings(this, _log);
+        protected override (string Variable, string Folder)[] DefaultInstallFolders =>
+            new[] { ("ProgramFiles(x86)", @"Microsoft\Edge"), ("ProgramFiles", @"Microsoft\Edge") };
 
-        protected override void InitBackupStrategies() => _backupStrategies = ChromiumBrowserDefaults.CreateBackupStrategies(_log);
-
-        protected override void InitCleaningStrategies() => _cleaningStrategies = ChromiumBrowserDefaults.CreateCleaningStrategies(this, _log, _appSettings);
-
-        protected override string GetBrowserInstallPath()
-        {
-            object installLocation = ChromiumBrowserDefaults.GetInstallLocationFromRegistry(_uninstallKeyNames);
-            return installLocation != null
-                ? RemoveInstallPathSuffix(installLocation)
-                : ChromiumBrowserDefaults.GetDefaultInstallPath(("ProgramFiles(x86)", @"Microsoft\Edge"), ("ProgramFiles", @"Microsoft\Edge"));
-        }
-
-        protected override IEnumerable<string> GetRegistryUninstallPathSuffixes() => _uninstallKeyNames;
+        protected override IEnumerable<string> GetRegistryUninstallPathSuffixes() => new[] { "Microsoft Edge" };
     }
 }

@@ -16,11 +16,9 @@ namespace TorroVia.Opera.Models
     /// Opera: installed in %LOCALAPPDATA%\Programs\Opera with opera.exe directly in it; its data
     /// folder %APPDATA%\Opera Software\Opera Stable is at once the single profile.
     /// </summary>
-    public class OperaBrowser : ChromiumBrowserBase
+    public class OperaBrowser : ChromiumDesktopBrowser
     {
         private const string _profileName = "Opera Stable";
-
-        private List<ISetting> _settings;
 
         public OperaBrowser(IAbLog log) : this(log, null, null, null)
         {
@@ -29,17 +27,11 @@ namespace TorroVia.Opera.Models
         public OperaBrowser(IAbLog log, BrowserStorageService storageService, RecommendationService recommendationService, IAppSettings appSettings)
             : base(log, storageService, recommendationService, appSettings, BrowserType.Opera, "opera", $@"Opera Software\{_profileName}")
         {
-            InitCleaningStrategies();
-            InitBackupStrategies();
         }
 
         public override string BrowserDownloadUrl => "https://www.opera.com/";
 
-        public override IEnumerable<ISetting> GetAllSettings() => _settings ??= ChromiumBrowserDefaults.CreateSettings(this, _log);
-
-        protected override void InitBackupStrategies() => _backupStrategies = ChromiumBrowserDefaults.CreateBackupStrategies(_log);
-
-        protected override void InitCleaningStrategies() => _cleaningStrategies = ChromiumBrowserDefaults.CreateCleaningStrategies(this, _log, _appSettings);
+        protected override (string Variable, string Folder)[] DefaultInstallFolders => new[] { ("LOCALAPPDATA", @"Programs\Opera") };
 
         public override string GetDefaultProfilesPath()
         {
@@ -63,14 +55,6 @@ namespace TorroVia.Opera.Models
             return new[] { new ChromiumProfile(_profileName, profilePath, _browserType, true, _log, true) };
         }
 
-        protected override string GetBrowserInstallPath()
-        {
-            object installLocation = ChromiumBrowserDefaults.GetInstallLocationFromRegistry(GetRegistryUninstallPathSuffixes());
-            return installLocation != null
-                ? RemoveInstallPathSuffix(installLocation)
-                : ChromiumBrowserDefaults.GetDefaultInstallPath(("LOCALAPPDATA", @"Programs\Opera"));
-        }
-
         /// <summary>Opera's Uninstall key carries its version ("Opera 105.0..."), so it is looked up by that start.</summary>
         protected override IEnumerable<string> GetRegistryUninstallPathSuffixes()
         {
@@ -79,7 +63,7 @@ namespace TorroVia.Opera.Models
                 return Array.Empty<string>();
             }
             return new[] { RegistryHive.CurrentUser, RegistryHive.LocalMachine }
-                .Select(hive => RegistryViewHelper.Get32BitOr64BitRegistryKey(ChromiumBrowserDefaults.UninstallKey, "Opera", hive))
+                .Select(hive => RegistryViewHelper.Get32BitOr64BitRegistryKey(_uninstallKey, "Opera", hive))
                 .Where(key => key != null)
                 .Select(key => key.Name.Substring(key.Name.LastIndexOf('\\') + 1))
                 .ToList();
