@@ -76,13 +76,22 @@ namespace AntiLogger.Helper
                 ? Translate("AntiLogger.Notifications.Threats.Zero.Description")
                 : string.Format(Translate("AntiLogger.Notifications.Threats.Description"), count);
 
-            Notification daily = GetNotifications().FirstOrDefault(x => x.Date.Date == DateTime.Today && x.Title == title);
-            bool isNew = daily == null;
-            daily ??= new Notification { Id = Guid.NewGuid(), Title = title };
-            daily.Description = description;
-            daily.Date = DateTime.Now;
-            daily.IsRead = false;
-            UpdateNotification(daily);
+            Notification daily = null;
+            bool isNew = false;
+            // One read and one write: today's notification is found and changed in the stored list.
+            Change(list =>
+            {
+                daily = list.FirstOrDefault(x => x.Date.Date == DateTime.Today && x.Title == title);
+                isNew = daily == null;
+                if (isNew)
+                {
+                    daily = new Notification { Id = Guid.NewGuid(), Title = title };
+                    list.Add(daily);
+                }
+                daily.Description = description;
+                daily.Date = DateTime.Now;
+                daily.IsRead = false;
+            });
 
             Mediator.Instance.NotifyColleagues(isNew ? MediatorToken.AddNotification : MediatorToken.UpdateNotification, daily);
         }
