@@ -62,11 +62,16 @@ namespace TorroVia.Opera.Models
             {
                 return Array.Empty<string>();
             }
-            return new[] { RegistryHive.CurrentUser, RegistryHive.LocalMachine }
-                .Select(hive => RegistryViewHelper.Get32BitOr64BitRegistryKey(_uninstallKey, "Opera", hive))
-                .Where(key => key != null)
-                .Select(key => key.Name.Substring(key.Name.LastIndexOf('\\') + 1))
-                .ToList();
+            var keyNames = new List<string>();
+            foreach (RegistryHive hive in new[] { RegistryHive.CurrentUser, RegistryHive.LocalMachine })
+            {
+                using RegistryKey key = RegistryViewHelper.Get32BitOr64BitRegistryKey(_uninstallKey, "Opera", hive);
+                if (key != null)
+                {
+                    keyNames.Add(key.Name.Substring(key.Name.LastIndexOf('\\') + 1));
+                }
+            }
+            return keyNames;
         }
     }
 }
