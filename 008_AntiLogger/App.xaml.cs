@@ -35,8 +35,9 @@ namespace AntiLogger
     public partial class App : AbstractApplication
     {
         private static readonly TimeSpan BackgroundScanInterval = TimeSpan.FromMinutes(30);
+        private const int BalloonTimeout = 8000;
 
-        /// <summary>The open threats of the main window, as its last scan sent them.</summary>
+        /// <summary>The open threats of the main window, as it last sent them, and those shown in a balloon since.</summary>
         private List<ThreatEntry> _openThreats = new List<ThreatEntry>();
         private BackgroundScanController _backgroundScanController;
         private ProcessTraceService _processTraceService;
@@ -182,13 +183,14 @@ namespace AntiLogger
                 return;
             }
             newThreats.ForEach(threat => Mediator.Instance.NotifyColleagues(MediatorToken.ReceiveThreat, threat));
+            _openThreats.AddRange(newThreats);
             Mediator.Instance.NotifyColleagues(MediatorToken.ShowExternalThreatsBalloon, newThreats);
         }
 
         private void ShowThreatsBalloon(object threats, object arg2)
         {
             Dispatcher.Invoke(() => TrayIcon?.ShowCustomBalloon(
-                new ThreatsBalloonView { DataContext = new ThreatsBalloonViewModel((List<ThreatEntry>)threats) }, PopupAnimation.Slide, null));
+                new ThreatsBalloonView { DataContext = new ThreatsBalloonViewModel((List<ThreatEntry>)threats) }, PopupAnimation.Slide, BalloonTimeout));
         }
 
         /// <summary>

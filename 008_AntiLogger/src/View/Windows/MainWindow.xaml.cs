@@ -325,7 +325,9 @@ namespace AntiLogger.View.Windows
 
                 case AntiLogger.Model.Mediator.MediatorView.ThreatItem:
                     // Both ThreatEntry and BlockedEntry are accepted, and each is wrapped by
-                    // ThreatItemViewModel.
+                    // ThreatItemViewModel. Going back without one (GoBackCommand) takes the threat
+                    // the Settings or FAQ page being left was opened with.
+                    parameter ??= (PageSwitcher.ActualPage.DataContext as SettingsViewModel)?.Threat ?? (PageSwitcher.ActualPage.DataContext as FAQViewModel)?.Threat;
                     if (parameter != null && parameter.GetType() == typeof(ThreatEntry))
                     {
                         newView = new Views.ThreatItemView();

@@ -21,20 +21,21 @@ namespace AntiLogger.ViewModel.Commands
             // not touched.
             Application.Current.MainWindow.WindowState = WindowState.Minimized;
 
-            if (this.CanExecuteChanged != null)
-            {
-                // Raising this after minimizing lets bound controls requery and disable
-                // themselves, since CanExecute is now false.
-                this.CanExecuteChanged(this, EventArgs.Empty);
-            }
+            // Requerying after minimizing lets bound controls disable themselves, since
+            // CanExecute is now false.
+            CommandManager.InvalidateRequerySuggested();
         }
         public bool CanExecute(object parameter)
         {
-            // False while minimized; WPF only rechecks this when CanExecuteChanged fires or
-            // commands are requeried.
+            // False while minimized; WPF rechecks this whenever it requeries commands, as it does
+            // when the restored window is activated.
             return Application.Current.MainWindow.WindowState != WindowState.Minimized ? true : false;
         }
 
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
     }
 }

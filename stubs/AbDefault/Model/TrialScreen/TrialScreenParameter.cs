@@ -1,4 +1,5 @@
 // Stand-in for the maker's application framework (AbDefault): what the trial screen shows.
+using System.Globalization;
 using System.Windows;
 using System.Windows.Markup;
 
@@ -12,6 +13,6 @@ namespace AbDefault.Model.TrialScreen
         public string Feature3Key { get; set; }
         public string Feature4Key { get; set; }
         public string Feature5Key { get; set; }
-        public XmlLanguage Language { get; set; }
+        public XmlLanguage Language { get; set; } = XmlLanguage.GetLanguage(CultureInfo.CurrentUICulture.IetfLanguageTag);
     }
 }
