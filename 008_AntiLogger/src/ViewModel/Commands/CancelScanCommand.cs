@@ -5,8 +5,7 @@ using System.Windows.Input;
 namespace AntiLogger.ViewModel.Commands
 {
     /// <summary>
-    /// Cancels the running scan. A cancelled scan reports no finish, so this also closes the
-    /// loading panel and shows the lists as they are.
+    /// Cancels the running scan; the main view model then finishes it with what was found so far.
     /// </summary>
     public class CancelScanCommand : ICommand
     {
@@ -18,8 +17,6 @@ namespace AntiLogger.ViewModel.Commands
         public void Execute(object parameter)
         {
             Mediator.Instance.NotifyColleagues(MediatorToken.CancelScan);
-            Mediator.Instance.NotifyColleagues(MediatorToken.StopLoadingAnimation);
-            Mediator.Instance.NotifyColleagues(MediatorToken.ShowApp);
 
             if (this.CanExecuteChanged != null)
             {

@@ -347,9 +347,14 @@ namespace AntiLogger.ViewModel.ViewModels
 
 #endregion
 #region Scanning
+        /// <summary>
+        /// A cancelled scan reports no finish, so the finishing steps run here on what was found so
+        /// far.
+        /// </summary>
         private void CancelScan(object arg1, object arg2)
         {
             _scanController.CancelScan();
+            ScanFinished();
         }
 
         /// <summary>
@@ -415,8 +420,8 @@ namespace AntiLogger.ViewModel.ViewModels
         }
 
         /// <summary>
-        /// Runs after a single-process check. It syncs the tray, then merges the stored ignore and
-        /// block lists into the views, adding only paths that are not yet shown.
+        /// Runs after a single-process check. It syncs the tray, then merges the ignore and block
+        /// lists as they are stored now into the views, adding only paths that are not yet shown.
         /// </summary>
         private void SingleScanFinished()
         {
@@ -425,7 +430,7 @@ namespace AntiLogger.ViewModel.ViewModels
             _dispatcher.Invoke(() =>
             {
                 var entriesToAdd = new List<ThreatEntry>();
-                foreach (var entry in _ignoreList)
+                foreach (var entry in _ignorelistHelper.GetList())
                 {
                     if (_ignoredCollection
                         .Any(x => x.Path.Equals(entry.Path, StringComparison.OrdinalIgnoreCase)))
@@ -480,7 +485,7 @@ namespace AntiLogger.ViewModel.ViewModels
                 }
 
                 var bentriesToAdd = new List<BlockedEntry>();
-                foreach (var bEntry in _blockList)
+                foreach (var bEntry in _blocklistHelper.GetBlockedEntries())
                 {
                     if (_blockedCollection
                         .Any(x => ((ThreatEntry)x).Path.Equals(bEntry.Path, StringComparison.OrdinalIgnoreCase)))
@@ -919,11 +924,11 @@ namespace AntiLogger.ViewModel.ViewModels
 
         /// <summary>
         /// The count always comes from the collection itself, so it cannot drift from what is
-        /// shown.
+        /// shown; the "no keylogger / no extension" placeholder row is left out.
         /// </summary>
         private void UpdateThreatCount(object arg1, object arg2)
         {
-            ThreatCount = _threatCollection.Count;
+            ThreatCount = _threatCollection.Count(x => x.Status != ThreatStatus.NoExtensionPresent);
             // The IDisposable that DeferRefresh returns is not disposed here.
             _threatCollectionSource.DeferRefresh();
         }

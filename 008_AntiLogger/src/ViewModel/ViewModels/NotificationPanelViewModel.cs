@@ -91,6 +91,7 @@ namespace AntiLogger.ViewModel.ViewModels{
 			_mediator.Register<object, object>(MediatorToken.RemoveAllNotifications, RemoveAllNotifications);
 			_mediator.Register<object, object>(MediatorToken.MarkNotification, MarkNotification);
             _mediator.Register<object, object>(MediatorToken.UnmarkNotification, UnmarkNotification);
+            _mediator.Register<object, object>(MediatorToken.MinimizeNotificationBar, MinimizeNotificationBar);
 			_mediator.Register<object, object>(MediatorToken.UpdateNotificationCounter, UpdateNotificationCounter);
 
 			ExpandPanelCommand = new RelayCommand(ExpandPanel);
@@ -152,6 +153,10 @@ namespace AntiLogger.ViewModel.ViewModels{
 
         private void MinimizePanel(object obj) {
 			_mediator.NotifyColleagues(MediatorToken.MinimizeNotificationBar);
+		}
+
+        /// <summary>Collapses the panel, after its own minimize button and after "Remove all".</summary>
+        private void MinimizeNotificationBar(object obj, object obj2) {
             _mediator.NotifyColleagues(MediatorToken.MinimizeNotificationBarControl);
 
 			IsPanelExpanded = false;
@@ -169,6 +174,7 @@ namespace AntiLogger.ViewModel.ViewModels{
                 Guid id = notification.Id;
                 _dispatcher.Invoke(new Action(() => {
                     if (Notifications.Count == 0 || Notifications.All(x => x.Id != notification.Id)) {
+                        notification.PropertyChanged += notificationChanged;
                         Notifications.Add(notification);
                     }
                     UpdateNotificationCounter(null, null);
@@ -181,7 +187,15 @@ namespace AntiLogger.ViewModel.ViewModels{
             }
 		}
 
+        /// <summary>The updated notification is a new object with a listed one's id: it takes that one's place.</summary>
         private void UpdateNotification(object arg1, object arg2) {
+            _dispatcher.Invoke(new Action(() => {
+                Notification listed = Notifications.FirstOrDefault(x => x.Id == (arg1 as Notification)?.Id);
+                if (listed != null) {
+                    listed.PropertyChanged -= notificationChanged;
+                    Notifications.Remove(listed);
+                }
+            }));
             AddNotification(arg1, arg2);
         }
 

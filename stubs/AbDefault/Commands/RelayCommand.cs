@@ -1,4 +1,5 @@
-// Stand-in for the maker's commons library (AbCommons): an ICommand over delegates.
+// Stand-in for the maker's commons library (AbCommons): an ICommand over delegates, asked again
+// whenever WPF requeries commands. Only the WPF front end uses it, so it lives in this WPF project.
 using System;
 using System.Windows.Input;
 
@@ -15,14 +16,17 @@ namespace AbCommons.Commands
             _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
 
         public bool CanExecute(object parameter) => _canExecute == null || _canExecute(parameter);
 
         public void Execute(object parameter)
         {
             _execute(parameter);
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }
