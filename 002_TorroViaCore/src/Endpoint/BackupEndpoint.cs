@@ -74,13 +74,20 @@ namespace TorroVia.Core.Endpoint
                 var files = Directory.GetFiles(_backupStorageBasePath, $"{_backupFileNamePrefix}_*");
                 foreach (var backupFilePath in files)
                 {
-                    backups.Add(SerializationHelper.JsonDeserializeFromFile<BackupMetaData>(backupFilePath));
+                    // An unreadable file is logged and skipped, so the other backups are still
+                    // returned.
+                    try
+                    {
+                        backups.Add(SerializationHelper.JsonDeserializeFromFile<BackupMetaData>(backupFilePath));
+                    }
+                    catch (Exception ex)
+                    {
+                        _log?.Error($"Error while reading backup '{backupFilePath}'", ex);
+                    }
                 }
             }
             catch (Exception ex)
             {
-                // One unreadable file ends the loop, and the backups collected up to that point
-                // are still returned.
                 _log?.Error($"Error while retrieving backups from '{_backupStorageBasePath}'", ex);
             }
             return backups;
@@ -114,6 +121,7 @@ namespace TorroVia.Core.Endpoint
             using (var zip = new ZipFile(backupArchiveBackupFileName))
             {
                 zip.Password = password;
+                zip.Encryption = EncryptionAlgorithm.WinZipAes256;
                 foreach (var kvp in backupArchiveData)
                 {
                     zip.AddEntry(kvp.Key, kvp.Value);

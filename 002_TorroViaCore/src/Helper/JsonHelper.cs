@@ -161,6 +161,7 @@ public static class JsonHelper
                 bool isWildcard = filterMatch.Groups[2].Value.Equals("*");
                 string? subPropertyName = filterMatch.Groups[3].Value; // for non-wildcard matches
                 string? subPropertyValue = filterMatch.Groups[4].Value; // for non-wildcard matches
+                bool matched = false;
 
                 if (currentElement.TryGetProperty(propertyName, out var arrayElement) && arrayElement.ValueKind == JsonValueKind.Array)
                 {
@@ -173,20 +174,27 @@ public static class JsonHelper
                             // return array
                             return arrayElement;
                         }
-                        else if (item.ValueKind == JsonValueKind.Object && item.TryGetProperty(subPropertyName, out var subElement) && subElement.GetString() == subPropertyValue)
+                        else if (item.ValueKind == JsonValueKind.Object && item.TryGetProperty(subPropertyName, out var subElement) && subElement.ValueKind == JsonValueKind.String && subElement.GetString() == subPropertyValue)
                         {
-                            // If no item matches in the filter or raw-string branch,
-                            // currentElement stays on the parent and the walk goes on from there.
+                            // If no item matches in the filter or raw-string branch, the path
+                            // selects nothing.
                             currentElement = item;
+                            matched = true;
                             break;
                         }
                     }
+                }
+
+                if (!matched)
+                {
+                    return null;
                 }
             }
             else if (rawStringMatch.Success)
             {
                 string propertyName = rawStringMatch.Groups[1].Value;
                 string valueToMatch = rawStringMatch.Groups[2].Value;
+                bool matched = false;
                 if (currentElement.TryGetProperty(propertyName, out var arrayElement) && arrayElement.ValueKind == JsonValueKind.Array)
                 {
                     foreach (JsonElement item in arrayElement.EnumerateArray())
@@ -194,9 +202,15 @@ public static class JsonHelper
                         if (item.ValueKind == JsonValueKind.String && item.GetString() == valueToMatch)
                         {
                             currentElement = item;
+                            matched = true;
                             break;
                         }
                     }
+                }
+
+                if (!matched)
+                {
+                    return null;
                 }
             }
             else

@@ -50,9 +50,9 @@ public static class RegistryViewHelper
 
     public static RegistryKey? Get64BitRegistryKey(string keyString, RegistryHive hive, bool writeable = false)
     {
-        // This check, unlike the one at 364, also returns null for a 32-bit process on a 64-bit
-        // OS.
-        if (!Environment.Is64BitProcess || !Environment.Is64BitOperatingSystem)
+        // On a 32-bit OS there is no separate 64-bit view; a 32-bit process on a 64-bit OS still
+        // reaches it.
+        if (!Environment.Is64BitOperatingSystem)
         {
             return null;
         }
@@ -68,7 +68,7 @@ public static class RegistryViewHelper
 
     public static RegistryKey? Get64BitRegistryKey(string keyString, string startsWith, RegistryHive hive, bool writeable = false)
     {
-        if (!Environment.Is64BitProcess || !Environment.Is64BitOperatingSystem)
+        if (!Environment.Is64BitOperatingSystem)
         {
             return null;
         }
@@ -79,7 +79,8 @@ public static class RegistryViewHelper
     private static RegistryKey? GetSubKeyStartsWith(string keyString, string startsWith, RegistryHive hive, RegistryView registry,
         bool writeable)
     {
-        var key = RegistryKey.OpenBaseKey(hive, registry).OpenSubKey(keyString, writeable);
+        using var baseKey = RegistryKey.OpenBaseKey(hive, registry);
+        using var key = baseKey.OpenSubKey(keyString, writeable);
 
         if (key != null)
         {
@@ -87,8 +88,7 @@ public static class RegistryViewHelper
             var subKey = key.GetSubKeyNames().FirstOrDefault(x => x.StartsWith(startsWith));
             if (subKey is not null)
             {
-                // The subkey is always opened read-only, whatever writeable says.
-                return key.OpenSubKey(subKey);
+                return key.OpenSubKey(subKey, writeable);
             }
         }
 

@@ -58,13 +58,17 @@ namespace TorroVia.Core.Service
         }
 
         /// <summary>
-        /// Stop comes first so no tick enumerates the list while it is cleared and refilled.
+        /// The list is swapped under the lock, so a tick that is already running never enumerates
+        /// it while it is cleared and refilled.
         /// </summary>
         public void UpdateBrowserList(IEnumerable<IBrowser> browsers)
         {
             Stop();
-            _browsers.Clear();
-            _browsers.AddRange(browsers);
+            lock (_lock)
+            {
+                _browsers.Clear();
+                _browsers.AddRange(browsers);
+            }
             Start();
         }
 
@@ -83,16 +87,21 @@ namespace TorroVia.Core.Service
 
         private void TimerTick(object sender, ElapsedEventArgs e) // passes every 5 seconds
         {
-            var currentActiveBrowserTypes = new HashSet<BrowserType>();
-            foreach (var browser in _browsers)
+            // The lock spans the poll too, so a tick from before a Reset cannot store its old
+            // state after it.
+            lock (_lock)
             {
-                if (browser.IsActive())
+                var currentActiveBrowserTypes = new HashSet<BrowserType>();
+                foreach (var browser in _browsers)
                 {
-                    currentActiveBrowserTypes.Add(browser.BrowserType);
+                    if (browser.IsActive())
+                    {
+                        currentActiveBrowserTypes.Add(browser.BrowserType);
+                    }
                 }
-            }
 
-            AnalyzeNewActiveBrowsers(currentActiveBrowserTypes);
+                AnalyzeNewActiveBrowsers(currentActiveBrowserTypes);
+            }
         }
 
         /// <summary>

@@ -32,17 +32,23 @@ namespace TorroVia.Core.Service
 
         public void SetExecutablePath(BrowserType browserType, string path)
         {
-            // Read and write each take the lock separately, so two concurrent setters for the same
-            // browser can overwrite each other's field.
-            var data = GetBrowserPathData(browserType);
-            data.ExecutablePath = path;
-            SetBrowserPathData(data);
+            // Read and write share one lock, so two concurrent setters for the same browser keep
+            // each other's field.
+            lock (_storageLock)
+            {
+                var data = GetBrowserPathData(browserType);
+                data.ExecutablePath = path;
+                SetBrowserPathData(data);
+            }
         }
         public void SetProfilesPath(BrowserType browserType, string path)
         {
-            var data = GetBrowserPathData(browserType);
-            data.ProfilePath = path;
-            SetBrowserPathData(data);
+            lock (_storageLock)
+            {
+                var data = GetBrowserPathData(browserType);
+                data.ProfilePath = path;
+                SetBrowserPathData(data);
+            }
         }
         public BrowserPathData GetBrowserPathData(BrowserType browserType)
         {
@@ -50,7 +56,7 @@ namespace TorroVia.Core.Service
             {
                 // A missing entry yields a new, unsaved object with only the browser type set, so
                 // callers never get null.
-                var entry = ReadFromFile().FirstOrDefault(x => x.BrowserType == browserType);
+                var entry = ReadFromFile()?.FirstOrDefault(x => x.BrowserType == browserType);
 
                 if (entry == null)
                 {

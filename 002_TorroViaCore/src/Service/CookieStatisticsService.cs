@@ -80,7 +80,7 @@ namespace TorroVia.Core.Service
                     }
                     catch (Exception e)
                     {
-                        _log.Warn($"Error while pulling cookie data from db for {browserType}", e);
+                        _log?.Warn($"Error while pulling cookie data from db for {browserType}", e);
                     }
                 }
             }
@@ -109,7 +109,7 @@ namespace TorroVia.Core.Service
                 }
                 catch (Exception e)
                 {
-                    _log.Warn($"Error while fetching cookie data from db for {browserType}", e);
+                    _log?.Warn($"Error while fetching cookie data from db for {browserType}", e);
                 }
             }
 
@@ -254,26 +254,30 @@ namespace TorroVia.Core.Service
             }
 
             // Merges onto the counts read from the file, not onto the cache, so the file is the
-            // base for accumulation.
-            var entries = ReadCookieDeletionCountByDomainFromFile();
-            var currentData = entries?.ContainsKey(browserType) == true
-                ? entries[browserType]
-                : new Dictionary<string, int>();
-
-            var summary = SummarizeBrowserStatistics(currentData, browserData);
-
-            if (_cookieDeletionCountByDomainCache.ContainsKey(browserType))
+            // base for accumulation; the lock spans the read and the write.
+            lock (StorageLock)
             {
-                _cookieDeletionCountByDomainCache[browserType] = summary;
-            }
-            else
-            {
-                _cookieDeletionCountByDomainCache.Add(browserType, summary);
-            }
+                var entries = ReadCookieDeletionCountByDomainFromFile() ?? new Dictionary<BrowserType, Dictionary<string, int>>();
+                var currentData = entries.ContainsKey(browserType)
+                    ? entries[browserType]
+                    : new Dictionary<string, int>();
 
-            // The whole cache is written, so every browser's entry in the file is replaced by its
-            // cached value.
-            WriteCookieDeletionCountByDomainToFile(_cookieDeletionCountByDomainCache);
+                var summary = SummarizeBrowserStatistics(currentData, browserData);
+
+                if (_cookieDeletionCountByDomainCache.ContainsKey(browserType))
+                {
+                    _cookieDeletionCountByDomainCache[browserType] = summary;
+                }
+                else
+                {
+                    _cookieDeletionCountByDomainCache.Add(browserType, summary);
+                }
+
+                // Only this browser's entry in the file is replaced; the others keep their stored
+                // counts.
+                entries[browserType] = summary;
+                WriteCookieDeletionCountByDomainToFile(entries);
+            }
         }
 
         private void UpdateCookieDeletionCountByDate(
@@ -285,23 +289,27 @@ namespace TorroVia.Core.Service
                 return;
             }
 
-            var entries = ReadCookieDeletionCountByDateFromFile();
-            var currentData = entries?.ContainsKey(browserType) == true
-                ? entries[browserType]
-                : new Dictionary<string, int>();
-
-            var summary = SummarizeBrowserStatistics(currentData, browserData);
-
-            if (_cookieDeletionCountByDateCache.ContainsKey(browserType))
+            lock (StorageLock)
             {
-                _cookieDeletionCountByDateCache[browserType] = summary;
-            }
-            else
-            {
-                _cookieDeletionCountByDateCache.Add(browserType, summary);
-            }
+                var entries = ReadCookieDeletionCountByDateFromFile() ?? new Dictionary<BrowserType, Dictionary<string, int>>();
+                var currentData = entries.ContainsKey(browserType)
+                    ? entries[browserType]
+                    : new Dictionary<string, int>();
 
-            WriteCookieDeletionCountByDateToFile(_cookieDeletionCountByDateCache);
+                var summary = SummarizeBrowserStatistics(currentData, browserData);
+
+                if (_cookieDeletionCountByDateCache.ContainsKey(browserType))
+                {
+                    _cookieDeletionCountByDateCache[browserType] = summary;
+                }
+                else
+                {
+                    _cookieDeletionCountByDateCache.Add(browserType, summary);
+                }
+
+                entries[browserType] = summary;
+                WriteCookieDeletionCountByDateToFile(entries);
+            }
         }
 
         /// <summary>

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using AbLog.Commons.Interfaces;
+using Ionic.Zip;
 using TorroVia.Chrome.Models;
 using TorroVia.Core.Endpoint;
 using TorroVia.Core.Helper;
@@ -20,6 +22,20 @@ namespace AntiLogger.Tests.TorroVia
         private class AppSettings : IAppSettings
         {
             public string ProtectedCookieDomains { get; set; }
+        }
+
+        private class Cookies : ICookieStatisticsProvider
+        {
+            public BrowserType BrowserType { get; init; }
+
+            public IEnumerable<string> GetToBeDeletedCookies() => new[] { "ads.example.com" };
+        }
+
+        private class FolderBackup : FileAndFolderBackupStrategyBase
+        {
+            public FolderBackup(IAbLog log) : base(BackupDataType.Setting, new string[0], new[] { "Extensions" }, log)
+            {
+            }
         }
 
         [Fact]
@@ -81,6 +97,30 @@ namespace AntiLogger.Tests.TorroVia
             Assert.Same(doNotTrack, chrome.GetAllSettings().Single(s => s.SettingType == SettingType.DoNotTrack));
             // Null would mean that the profiles disagree.
             Assert.Equal(true, chrome.GetBoolSettingValueFromAllProfileSettingFiles("enable_do_not_track", false));
+            Assert.False(SettingType.TrackingPrevention.IsBoolSetting());
+        }
+
+        [Fact]
+        public void JsonPathPartThatMatchesNoItemSelectsNothing()
+        {
+            const string json = "{ \"a\": { \"list\": [ { \"k\": \"x\", \"n\": 1 } ], \"names\": [ \"x\" ] } }";
+
+            Assert.Equal("1", JsonHelper.GetRawStringfromJsonElement(json, "a.list[k=x].n"));
+            Assert.Null(JsonHelper.GetRawStringfromJsonElement(json, "a.list[k=y]"));
+            Assert.Null(JsonHelper.GetRawStringfromJsonElement(json, "a.list[*]"));
+            Assert.Null(JsonHelper.GetRawStringfromJsonElement(json, "a.names[=y]"));
+        }
+
+        [Fact]
+        public void BrowserPathsAreStoredInAnEmptyStore()
+        {
+            using var folder = new TempFolder();
+            folder.Write("browsers.json", "{ \"Data\": null }");
+            var storage = new BrowserStorageService(folder.Log, new StorageEndpoint<BrowserStorage>(folder.Log, folder.Path, "browsers.json"));
+
+            storage.SetExecutablePath(BrowserType.GoogleChrome, "chrome.exe");
+
+            Assert.Equal("chrome.exe", storage.GetBrowserPathData(BrowserType.GoogleChrome).ExecutablePath);
         }
 
         [Fact]
@@ -122,6 +162,23 @@ namespace AntiLogger.Tests.TorroVia
             Assert.Equal(RestoreResult.BadPassword, service.RestoreBackup(backup, new List<RestoreDataRequest> { request }, "wrong"));
             Assert.Equal(RestoreResult.Successful, service.RestoreBackup(backup, new List<RestoreDataRequest> { request }, "secret"));
             Assert.Equal("{ \"roots\": 1 }", File.ReadAllText(bookmarks));
+            using (var zip = ZipFile.Read(backup.ArchivePath))
+            {
+                Assert.All(zip, entry => Assert.Equal(EncryptionAlgorithm.WinZipAes256, entry.Encryption));
+            }
+        }
+
+        [Fact]
+        public void FolderBackupKeepsFilesInSubfolders()
+        {
+            using var tree = new BrowserTree();
+            tree.InstallChrome(("Default", new (string, string)[0]));
+            tree.Folder.Write(Path.Combine(tree.ChromeUserData, "Default", "Extensions", "abc", "manifest.json"), "{}");
+            var profile = new ChromeBrowser(tree.Folder.Log).GetProfiles().Single();
+
+            var data = Assert.Single(new FolderBackup(tree.Folder.Log).GetBackupData(profile));
+
+            Assert.Equal("{}", System.Text.Encoding.UTF8.GetString(data.Content));
         }
 
         [Fact]
@@ -134,8 +191,12 @@ namespace AntiLogger.Tests.TorroVia
             var storage = new StorageEndpoint<CookieStatisticsStorage>(tree.Folder.Log, tree.Folder.Combine("stats"), "cookies.json");
             var statistics = new CookieStatisticsService(tree.Folder.Log, storage);
             statistics.AddCookieStatisticsProvider(chrome);
+            // A second service on the same file must not write back its older view of Chrome.
+            var other = new CookieStatisticsService(tree.Folder.Log, storage);
+            other.AddCookieStatisticsProvider(new Cookies { BrowserType = BrowserType.MicrosoftEdge });
 
             statistics.PullCookieDataFromDatabase(BrowserType.GoogleChrome);
+            other.PullCookieDataFromDatabase(BrowserType.MicrosoftEdge);
 
             var byDomain = new CookieStatisticsService(tree.Folder.Log, storage).GetCookieDeletionCountByDomain(BrowserType.GoogleChrome, skipCache: true);
             Assert.Equal(new Dictionary<string, int> { ["track.net"] = 2, ["example.co.uk"] = 1 }, byDomain);

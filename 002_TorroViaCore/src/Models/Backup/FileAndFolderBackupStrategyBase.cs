@@ -48,15 +48,13 @@ namespace TorroVia.Core.Models.Backup
 
                 List<string> filesInDirectory = new List<string>();
 				               
-                // Searches subfolders, but only the folder name and the file name are combined
-                // below. A file in a nested subfolder therefore gets a path that does not exist,
-                // and the existence check in GetBackupDataFromFiles drops it.
+                // Searches subfolders; each file keeps its path below the profile folder.
                 string[] files = Directory.GetFiles(fullFolderName, "*", SearchOption.AllDirectories);
 
                 foreach (string file in files)
                 {
-                    // the directory name needs to be added before, otherwise we do not have the relative but the file name itself
-                    filesInDirectory.Add(Path.Combine(folderName, new FileInfo(file).Name));
+                    // the path relative to the profile keeps the folder name and any subfolders
+                    filesInDirectory.Add(Path.GetRelativePath(profile.FullPath, file));
                 }
                             
                 result.AddRange(GetBackupDataFromFiles(profile, filesInDirectory.ToArray()));

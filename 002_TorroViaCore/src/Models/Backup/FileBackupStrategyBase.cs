@@ -53,9 +53,10 @@ namespace TorroVia.Core.Models.Backup
             {
                 // The stored location has the form profileName\relative path. Restoring replaces
                 // the profile name with the target profile's full path. For example,
-                // "Default\Cookies" becomes "<FullPath>\Cookies". Every occurrence of the name is
-                // replaced, including ones further along the path.
-                var fileInfo = new FileInfo(backupData.BackupLocation.Replace(profile.Name, profile.FullPath));
+                // "Default\Cookies" becomes "<FullPath>\Cookies". Only the leading name is
+                // replaced, not ones further along the path.
+                var location = backupData.BackupLocation;
+                var fileInfo = new FileInfo(location.StartsWith(profile.Name) ? profile.FullPath + location.Substring(profile.Name.Length) : location);
                 File.WriteAllBytes(fileInfo.FullName, backupData.Content);
                 // The write time is set after the write, which would otherwise overwrite it with
                 // the current time.

@@ -28,8 +28,8 @@ namespace TorroVia.Core.Models.Cleaning
 
             foreach (var folderStrategie in _folderStrategies)
             {
-                // The result of ClearFolder is not used, so this method always returns true.
-                ClearFolder(Path.Combine(_browserPath, folderStrategie.FolderName), folderStrategie.FolderStrategyType, _log);
+                // Every folder is tried; a single failure makes the overall result false.
+                all &= ClearFolder(Path.Combine(_browserPath, folderStrategie.FolderName), folderStrategie.FolderStrategyType, _log);
             }
 
             return all;

@@ -46,9 +46,8 @@ namespace TorroVia.Core.Models.Cleaning
             {
                 foreach (FolderStrategy folderStrategy in _folderStrategies)
                 {
-                    // The result of ClearFolder is not checked here, so this method returns true
-                    // even when a folder could not be cleared; failures only reach the log.
-                    ClearFolder(Path.Combine(profile.FullPath, folderStrategy.FolderName), folderStrategy.FolderStrategyType, _log);
+                    // Every folder is tried; a single failure makes the overall result false.
+                    success &= ClearFolder(Path.Combine(profile.FullPath, folderStrategy.FolderName), folderStrategy.FolderStrategyType, _log);
                 }
             }
 

@@ -91,7 +91,7 @@ namespace TorroVia.Core.Models.Cleaning
             {
                 foreach (CleaningTable table in _tables)
                 {
-                    // Looks up the column in the database of the first profile and table whose
+                    // Looks up the column in the database of every profile and table whose
                     // database file exists.
                     string fileName = Path.Combine(profile.FullPath, table.DatabaseName);
 
@@ -102,9 +102,7 @@ namespace TorroVia.Core.Models.Cleaning
                     }
                     
                     var sQuery = $"SELECT {columnName} FROM {table.TableName}" + GetWhereClause(table) + ";";
-                    // Returns inside the loops, so only that one database is queried; other
-                    // profiles and tables are not included.
-                    return SqlHelper.EnumerateQueryResults<string>(fileName, sQuery, _log);
+                    result.AddRange(SqlHelper.EnumerateQueryResults<string>(fileName, sQuery, _log));
                 }
             }
 
