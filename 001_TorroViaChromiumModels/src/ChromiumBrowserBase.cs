@@ -158,6 +158,7 @@ namespace TorroVia.Chromium.Models
                 }
             }
 
+            keys.ForEach(key => key?.Dispose());
             return version;
         }
 
@@ -385,13 +386,13 @@ namespace TorroVia.Chromium.Models
                     UseShellExecute = false
                 };
 
-                Process startedProcess = new()
+                using Process startedProcess = new()
                 {
                     StartInfo = processStartInfo,
                     EnableRaisingEvents = true
                 };
 
-                // The process is not awaited or disposed; failures are only logged.
+                // The process is not awaited, only disposed once started; failures are only logged.
                 startedProcess.Start();
             }
             catch (Exception ex)

@@ -87,9 +87,9 @@ namespace TorroVia.Chromium.Models
 
         public bool IsExtensionActive(string extensionId)
         {
-            // A missing state defaults to 1, so unknown extensions report active; only negative
-            // states count as inactive.
-            return _prefs.ReadIntSetting($"extensions.{(_operaSettings ? "opsettings" : "settings")}.{extensionId}.state", 1) >= 0;
+            // A missing state defaults to 1, so unknown extensions report active; a state of zero
+            // (disabled) or less counts as inactive.
+            return _prefs.ReadIntSetting($"extensions.{(_operaSettings ? "opsettings" : "settings")}.{extensionId}.state", 1) > 0;
         }
 
         /// <summary>

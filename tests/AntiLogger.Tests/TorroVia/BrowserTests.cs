@@ -43,6 +43,9 @@ namespace AntiLogger.Tests.TorroVia
         {
             using var tree = new BrowserTree();
             tree.InstallChrome(("Default", new[] { ("aaa", "Alpha") }), ("Profile 1", new[] { ("bbb", "Beta"), ("ccc", "Gamma") }));
+            // The user disabled Gamma: Chromium stores state 0.
+            string preferences = Path.Combine(tree.ChromeUserData, "Profile 1", "Preferences");
+            File.WriteAllText(preferences, File.ReadAllText(preferences).Replace("\"ccc\": {", "\"ccc\": { \"state\": 0,"));
 
             var chrome = new ChromeBrowser(tree.Folder.Log);
 
@@ -53,6 +56,8 @@ namespace AntiLogger.Tests.TorroVia
             var second = profiles[1].ExtensionInfoProvider;
             Assert.Equal(new[] { "bbb", "ccc" }, second.GetInstalledExtensions());
             Assert.Equal("Gamma", second.GetExtensionName("ccc"));
+            Assert.True(second.IsExtensionActive("bbb"));
+            Assert.False(second.IsExtensionActive("ccc"));
         }
 
         [Fact]
