@@ -108,13 +108,12 @@ namespace WelraLor.Model
                 // after deleting the entry.
                 if (key.GetValue(_name) == null)
                 {
-                    var runValue = _path;
+                    var runValue = "\"" + _path + "\"";
                     if (!string.IsNullOrWhiteSpace(_arguments))
                     {
-                        // The whole argument string is quoted as one argument, e.g. C:\app.exe
-                        // "-autorun"; the path itself is not quoted, so a path with spaces is
-                        // written unquoted.
-                        runValue = _path + " \"" + _arguments + "\"";
+                        // The path is quoted and the arguments follow it as they are, e.g.
+                        // "C:\My Apps\app.exe" /silent -autorun, so each is seen separately.
+                        runValue += " " + _arguments;
                     }
 
                     key.SetValue(_name, runValue);
