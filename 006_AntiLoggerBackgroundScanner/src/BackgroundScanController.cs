@@ -15,6 +15,8 @@ namespace AntiLoggerBackgroundScanner
         private readonly AntiLoggerScanner.ScanController _scanController;
         private readonly System.Timers.Timer _aTimer;
         private readonly BackgroundScanConfiguration _config;
+        // Timed and on-demand scans start, and their threads add entries, under this lock.
+        private readonly object _scanLock = new object();
         public List<ThreatEntry> Entries { get; set; }
 
         public BackgroundScanController(AppInformation appInfo, IAbLog log, BackgroundScanConfiguration config)
@@ -46,12 +48,15 @@ namespace AntiLoggerBackgroundScanner
 
         public void Scan()
         {
-            Entries.Clear();
-            // The timer is paused so a timed scan cannot start while this on-demand scan runs; it
-            // restarts only if GetThreats returns without throwing.
-            _aTimer.Stop();
-            _scanController.GetThreats(_config.IncludeLoggers, _config.IncludeClipboard, _config.IncludeCertificates);
-            _aTimer.Start();
+            lock (_scanLock)
+            {
+                Entries.Clear();
+                // The timer is paused so a timed scan cannot start while this on-demand scan
+                // starts; it restarts only if GetThreats returns without throwing.
+                _aTimer.Stop();
+                _scanController.GetThreats(_config.IncludeLoggers, _config.IncludeClipboard, _config.IncludeCertificates);
+                _aTimer.Start();
+            }
         }
 
         public void CancelBackgroundScan()
@@ -66,14 +71,20 @@ namespace AntiLoggerBackgroundScanner
 
         private void DetectedEntry(ThreatEntry entry)
         {
-            Entries.Add(entry);
+            lock (_scanLock)
+            {
+                Entries.Add(entry);
+            }
         }
 
         private void OnTimedEvent(Object sender, System.Timers.ElapsedEventArgs e)
         {
             // Timed scans do not clear Entries, so results from earlier timed scans stay in the
-            // list reported by FinishScan.
-            _scanController.GetThreats(_config.IncludeLoggers, _config.IncludeClipboard, _config.IncludeCertificates);
+            // list reported by FinishScan. GetThreats returns at once while a scan still runs.
+            lock (_scanLock)
+            {
+                _scanController.GetThreats(_config.IncludeLoggers, _config.IncludeClipboard, _config.IncludeCertificates);
+            }
         }
 
         public void StopTimer()

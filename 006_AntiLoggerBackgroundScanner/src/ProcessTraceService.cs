@@ -24,6 +24,8 @@ namespace AntiLoggerBackgroundScanner
         private readonly List<string> _tracedStoppedProcesses;
         private readonly List<string> _blockedProcesses;
         private readonly List<ProcessViolationEntry> _bannedProcesses;
+        // Start and stop events arrive on separate WMI threads; the lists are only used under it.
+        private readonly object _tracedProcessesLock = new object();
         public ProcessBehavior RaiseProcessBehaviorAwareness;
         public NotifyProcessThreat ProcessThreatFound;
         private readonly ManagementEventWatcher _processStartEvent = new ManagementEventWatcher("SELECT * FROM Win32_ProcessStartTrace");
@@ -37,7 +39,7 @@ namespace AntiLoggerBackgroundScanner
 
             var counter = 0;
             // Loading the local whitelist is tried up to 10 times; if every try returns null,
-            // _whitelist stays null and IsRelevant will throw on its first call.
+            // _whitelist stays null and only the internal whitelist applies.
             do
             {
                 _whitelist = WhitelistHelper.LoadLocalWhitelist(appInfo, _log);
@@ -80,22 +82,25 @@ namespace AntiLoggerBackgroundScanner
 
             // A process that has already exited by the time its start event is handled yields null
             // and is skipped, so it is neither counted nor scanned.
-            if (process != null && !_blockedProcesses.Contains(processName) && IsRelevant(processName))
+            lock (_tracedProcessesLock)
             {
-                _tracedStartedProcesses.Add(processName);
-                CheckProcessBehavior(processName);
-                // Banned names are still counted and checked for behavior but are no longer
-                // scanned.
-                if (_bannedProcesses.Any(x => x.ProcessName.Equals(processName, StringComparison.OrdinalIgnoreCase)) == false)
+                if (process != null && !_blockedProcesses.Contains(processName) && IsRelevant(processName))
                 {
-                    _log?.Info($"Process started. Name: {processName} | ID: {pid}");
-                    // The scan runs on the thread pool so the WMI event handler is not blocked;
-                    // its result is neither awaited nor observed.
-                    _ = Task.Run(async () => { await _scanController.GetThreat(process, true, true, true); });
-                }
-                else
-                {
-                    _log?.Info($"{processName} is already on banned list. No need to check again.");
+                    _tracedStartedProcesses.Add(processName);
+                    CheckProcessBehavior(processName);
+                    // Banned names are still counted and checked for behavior but are no longer
+                    // scanned.
+                    if (_bannedProcesses.Any(x => x.ProcessName.Equals(processName, StringComparison.OrdinalIgnoreCase)) == false)
+                    {
+                        _log?.Info($"Process started. Name: {processName} | ID: {pid}");
+                        // The scan runs on the thread pool so the WMI event handler is not blocked;
+                        // its result is neither awaited nor observed.
+                        _ = Task.Run(async () => { await _scanController.GetThreat(process, true, true, true); });
+                    }
+                    else
+                    {
+                        _log?.Info($"{processName} is already on banned list. No need to check again.");
+                    }
                 }
             }
         }
@@ -104,7 +109,10 @@ namespace AntiLoggerBackgroundScanner
         {
             var processName = e.NewEvent.Properties["ProcessName"].Value.ToString();
             var processId = Convert.ToInt32(e.NewEvent.Properties["ProcessID"].Value).ToString();
-            _tracedStoppedProcesses.Add(processName);
+            lock (_tracedProcessesLock)
+            {
+                _tracedStoppedProcesses.Add(processName);
+            }
             _log?.Info($"Process stopped. Name: {processName} | ID: {processId}");
         }
 
@@ -181,7 +189,7 @@ namespace AntiLoggerBackgroundScanner
             if (WhitelistHelper.InternalProcessWhitelist.Contains(processName))
                 return false;
 
-            if (_whitelist.Entries.Contains(processName))
+            if (_whitelist?.Entries.Contains(processName) == true)
                 return false;
 
             return true;
