@@ -86,8 +86,8 @@ namespace AntiLoggerScanner
         {
             try
             {
-                // The scan runs on a pool thread. Exceptions from inside it are caught below and
-                // logged rather than rethrown.
+                // The scan runs on a pool thread. Exceptions from inside it are caught below,
+                // logged and reported as a finished scan rather than rethrown.
                 await Task.Run(() =>
                     {
                         _log?.Info("Start scanning for extensions...");
@@ -174,7 +174,9 @@ namespace AntiLoggerScanner
             }
             catch(Exception ex)
             {
+                // A failed scan reports finishing too, so the controller does not wait for it.
                 _log?.Error("Error while scanning extensions", ex);
+                FinishScan(_serviceType);
             }
         }
 

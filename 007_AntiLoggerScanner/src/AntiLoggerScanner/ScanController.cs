@@ -393,8 +393,8 @@ namespace AntiLoggerScanner
         {
             try
             {
-                if (dbInfos.Any(x => x.DefaultPath.Equals(entry.Path, StringComparison.OrdinalIgnoreCase)))
-                    return dbInfos.Single(x => x.DefaultPath.Equals(entry.Path, StringComparison.OrdinalIgnoreCase));
+                if (dbInfos.Any(x => String.Equals(x.DefaultPath, entry.Path, StringComparison.OrdinalIgnoreCase)))
+                    return dbInfos.First(x => String.Equals(x.DefaultPath, entry.Path, StringComparison.OrdinalIgnoreCase));
                 else
                     return null;
             }
@@ -460,12 +460,19 @@ namespace AntiLoggerScanner
             {
                 entry.Name = entry.Process.ProcessName;
 
-                // Reading MainModule can throw for processes that cannot be accessed, and nothing
-                // here catches that.
-                if (entry.Process.MainModule != null)
+                // Reading MainModule throws for processes that cannot be accessed; the entry then
+                // keeps its description and origin.
+                try
                 {
-                    entry.Description = entry.Process.MainModule.FileVersionInfo.FileDescription;
-                    entry.Origin = entry.Process.MainModule.FileVersionInfo.CompanyName;
+                    if (entry.Process.MainModule != null)
+                    {
+                        entry.Description = entry.Process.MainModule.FileVersionInfo.FileDescription;
+                        entry.Origin = entry.Process.MainModule.FileVersionInfo.CompanyName;
+                    }
+                }
+                catch (Exception ex) when (ex is System.ComponentModel.Win32Exception || ex is InvalidOperationException)
+                {
+                    _log?.Info($"Can't read the main module of {entry.Name}: {ex.Message}");
                 }
             }
 

@@ -187,8 +187,8 @@ namespace AntiLoggerScanner
 
         /// <summary>
         /// The names of the functions the image imports, read from its import table in the
-        /// process's memory. A failed read gives zeros, so each header is checked before it is
-        /// followed, and no address beyond the image is read.
+        /// process's memory. A failed read throws, each header is checked before it is followed,
+        /// and no address beyond the image is read.
         /// </summary>
         private static HashSet<string> ReadImportedFunctions(Process process, IntPtr imageBase)
         {

@@ -44,9 +44,12 @@ namespace AntiLoggerGlobal.Imports
         {
             int bytesRead;
             Byte[] buffer = new Byte[size];
-            // The result of the read and the count of bytes read are ignored, so a failed or short
-            // read yields a buffer with zeros in the unread part.
-            AntiLoggerScanner.Imports.Imports.ReadProcessMemory(process.Handle, baseAddress, buffer, size, out bytesRead);
+            // A failed or short read throws, so no caller parses a buffer with zeros in the unread
+            // part.
+            if (!AntiLoggerScanner.Imports.Imports.ReadProcessMemory(process.Handle, baseAddress, buffer, size, out bytesRead) || bytesRead != size)
+            {
+                throw new System.ComponentModel.Win32Exception();
+            }
             return buffer;
         }
 

@@ -44,7 +44,7 @@ namespace AntiLoggerScanner.Helper
                 bool issuer = false;
 
                 Helper.CertificateHelper certificateHelper = new Helper.CertificateHelper(_log);
-                X509Certificate2 cert = certificateHelper.GetCertificate(filename);
+                using X509Certificate2 cert = certificateHelper.GetCertificate(filename);
                 // Subject equal to issuer means the certificate is self-issued; such a certificate
                 // is treated as untrusted even when Verify succeeds.
                 issuer = cert.SubjectName.RawData.SequenceEqual(cert.IssuerName.RawData);
@@ -69,7 +69,7 @@ namespace AntiLoggerScanner.Helper
         public List<CertificateGap> GetCertificateErrors(X509Certificate2 certificate)
         {
             // The return value of Build is ignored; only the per-element status list matters.
-            X509Chain chain = new X509Chain();
+            using X509Chain chain = new X509Chain();
             chain.Build(certificate);
 
             return GetGapInformation(chain.ChainStatus);
