@@ -22,7 +22,7 @@ namespace AntiLogger.View.Views
 
         private void Grid_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (((Grid)sender).Visibility == Visibility.Visible)
+            if ((bool)e.NewValue)
             {
                 this.StartAnimation();
             }
@@ -62,7 +62,7 @@ namespace AntiLogger.View.Views
 
         private void BlockButton_Checked(object sender, RoutedEventArgs e)
         {
-            ((ToggleButton)sender).IsChecked = true;
+            ((ToggleButton)sender).IsChecked = false;
         }
     }
 }

@@ -23,7 +23,7 @@ namespace AntiLogger.View.Views
         /// </summary>
         private void Grid_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (((Grid)sender).Visibility == System.Windows.Visibility.Visible)
+            if ((bool)e.NewValue)
             {
                 StartAnimation();
             } else {

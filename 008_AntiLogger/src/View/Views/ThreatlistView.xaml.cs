@@ -37,7 +37,7 @@ namespace AntiLogger.View.Views
 
         private void Grid_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (((Grid)sender).Visibility == System.Windows.Visibility.Visible)
+            if ((bool)e.NewValue)
             {
                 StartAnimation();
             } else

@@ -46,7 +46,7 @@ namespace AntiLogger.ViewModel.Converter
             }
             else if(diffTime.Days > 28 && diffTime.Days <= 365)
             {
-                return string.Format((string)Application.Current.Resources["AntiLogger.Notifications.Timer.Month"], diffTime.Days / 28);
+                return string.Format((string)Application.Current.Resources["AntiLogger.Notifications.Timer.Month"], Math.Max(1, diffTime.Days / 30));
             }
             else
             {

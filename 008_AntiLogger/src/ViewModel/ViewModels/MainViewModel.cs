@@ -322,7 +322,8 @@ namespace AntiLogger.ViewModel.ViewModels
                 }
                 else 
                 {
-                    _threatCollection.RemoveAt(i);
+                    // The next entry moves up to i, so i stays where it is.
+                    _threatCollection.RemoveAt(i--);
                 }
             }
 
@@ -334,9 +335,9 @@ namespace AntiLogger.ViewModel.ViewModels
             for (var i = 0; i < _blockedCollection.Count; i++)
             {
                 var entry = _scanController.GetThreatInformation(_blockedCollection[i]);
-                // GetThreatInformation returns a ThreatEntry, so it is wrapped again to keep the
-                // blocked list typed as BlockedEntry.
-                _blockedCollection[i] = new BlockedEntry(entry);
+                // GetThreatInformation fills in and returns the same entry, so it stays the
+                // BlockedEntry with its block data and status-change subscription.
+                _blockedCollection[i] = (BlockedEntry)entry;
             }
 
             ThreatCountLabel = string.Format(Application.Current.Resources["AntiLogger.ListNavigation.Category.Unhandled"] as string, ThreatCount);
@@ -576,7 +577,7 @@ namespace AntiLogger.ViewModel.ViewModels
                     }
                     break;
                 case ThreatStatus.Ignored:
-                    if (!_ignoredCollection.Any(x => x.Path.Equals(entry.Path)))
+                    if (!_ignoredCollection.Any(x => x.Path.Equals(entry.Path, StringComparison.OrdinalIgnoreCase)))
                     {
                         IgnoreCount++;
                         _ignoredCollection.Add(entry);
@@ -795,7 +796,7 @@ namespace AntiLogger.ViewModel.ViewModels
         {
             if (_threatCollection != null && _threatCollection.Count == 0)
             {
-                _ignoreList = _ignorelistHelper.GetList();
+                _ignoreList = _ignorelistHelper.GetList() ?? new List<ThreatEntry>();
                 _scanController.GetThreats(true, true, true);
             }
             else
@@ -929,20 +930,20 @@ namespace AntiLogger.ViewModel.ViewModels
         private void UpdateThreatCount(object arg1, object arg2)
         {
             ThreatCount = _threatCollection.Count(x => x.Status != ThreatStatus.NoExtensionPresent);
-            // The IDisposable that DeferRefresh returns is not disposed here.
-            _threatCollectionSource.DeferRefresh();
+            // Disposing the deferral at once refreshes the view and its grouping.
+            _threatCollectionSource.DeferRefresh().Dispose();
         }
 
         private void UpdateIgnoreCount(object arg1, object arg2)
         {
             IgnoreCount = _ignoredCollection.Count;
-            _ignoredCollectionSource.DeferRefresh();
+            _ignoredCollectionSource.DeferRefresh().Dispose();
         }
 
         private void UpdateBlockCount(object arg1, object arg2)
         {
             BlockedCount = _blockedCollection.Count;
-            _blockedCollectionSource.DeferRefresh();
+            _blockedCollectionSource.DeferRefresh().Dispose();
         }
 
         private void UpdateAllCounts(object arg1, object arg2)

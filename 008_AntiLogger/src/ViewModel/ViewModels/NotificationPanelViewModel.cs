@@ -234,8 +234,8 @@ namespace AntiLogger.ViewModel.ViewModels{
 
 		private void RemoveAllNotifications(object obj, object obj2) {
             try {
-                UpdateNotificationCounter(null, null);
                 Notifications.Clear();
+                UpdateNotificationCounter(null, null);
             } catch (Exception e) {
                 _log?.Error("Error while removing all notification from panel", e);
             }
