@@ -85,7 +85,7 @@ namespace AntiLoggerNetwork
                     if (localWhitelist == null)
                     {
                         _log?.Info("Whitelist could not be updated!");
-                        WhitelistStatusNotification?.Invoke(new Notification { Id = Guid.NewGuid(), Title = (string)Application.Current.FindResource("AntiLoggerNetwork.Whitelist.Notification.Download.Unknown.Title"), Description = (string)Application.Current.FindResource("AntiLoggerNetwork.Whitelist.Notification.Download.Unknown.Title"), Date = DateTime.Now, IsRead = false });
+                        WhitelistStatusNotification?.Invoke(new Notification { Id = Guid.NewGuid(), Title = (string)Application.Current.FindResource("AntiLoggerNetwork.Whitelist.Notification.Download.Unknown.Title"), Description = (string)Application.Current.FindResource("AntiLoggerNetwork.Whitelist.Notification.Download.Unknown.Description"), Date = DateTime.Now, IsRead = false });
                         _log?.Info("Downloaded Whitelist has no content. Local Whitelist will be used instead.");
                         return localWhitelist;
                     }
@@ -98,7 +98,7 @@ namespace AntiLoggerNetwork
                     if (localWhitelist != null)
                     {
                         _log?.Info("Whitelist could not be updated!");
-                        WhitelistStatusNotification?.Invoke(new Notification { Id = Guid.NewGuid(), Title = (string)Application.Current.FindResource("AntiLoggerNetwork.Whitelist.Notification.Download.Failed.Title"), Description = (string)Application.Current.FindResource("AntiLoggerNetwork.Whitelist.Notification.Download.Failed.Title"), Date = DateTime.Now, IsRead = false });
+                        WhitelistStatusNotification?.Invoke(new Notification { Id = Guid.NewGuid(), Title = (string)Application.Current.FindResource("AntiLoggerNetwork.Whitelist.Notification.Download.Failed.Title"), Description = (string)Application.Current.FindResource("AntiLoggerNetwork.Whitelist.Notification.Download.Failed.Description"), Date = DateTime.Now, IsRead = false });
                         _log?.Info("Downloaded Whitelist has no content. Local Whitelist will be used instead.");
                         return localWhitelist;
                     }
