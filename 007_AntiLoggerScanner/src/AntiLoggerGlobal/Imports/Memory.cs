@@ -42,7 +42,7 @@ namespace AntiLoggerGlobal.Imports
 
         internal static Byte[] ReadBytes(this System.Diagnostics.Process process, IntPtr baseAddress, int size)
         {
-            int bytesRead;
+            nint bytesRead;
             Byte[] buffer = new Byte[size];
             // A failed or short read throws, so no caller parses a buffer with zeros in the unread
             // part.

@@ -16,7 +16,7 @@ namespace AntiLoggerScanner.Imports
         internal const int ImageDirectoryEntryImport = 1;
 
         [DllImport("kernel32.dll", SetLastError = true)]
-        internal static extern bool ReadProcessMemory(IntPtr hProcess, IntPtr lpBaseAddress, [Out] byte[] lpBuffer, int dwSize, out int lpNumberOfBytesRead);
+        internal static extern bool ReadProcessMemory(IntPtr hProcess, IntPtr lpBaseAddress, [Out] byte[] lpBuffer, nint dwSize, out nint lpNumberOfBytesRead);
 
         [StructLayout(LayoutKind.Sequential)]
         internal struct IMAGE_DOS_HEADER
