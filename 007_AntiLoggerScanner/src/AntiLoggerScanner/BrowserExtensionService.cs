@@ -84,6 +84,15 @@ namespace AntiLoggerScanner
         /// <param name="token">Cancellation Token</param>
         internal async Task ScanForExtensions(CancellationToken token, bool scanKeylogger = true, bool scanClipboard = true, bool scanCertificates = true)
         {
+            // Set once the scan has reported finishing, so an error after that is not reported
+            // again.
+            bool finished = false;
+            void Finish()
+            {
+                finished = true;
+                FinishScan(_serviceType);
+            }
+
             try
             {
                 // The scan runs on a pool thread. Exceptions from inside it are caught below,
@@ -110,7 +119,7 @@ namespace AntiLoggerScanner
                             {
                                 // A cancelled scan reports finishing too, so the controller's
                                 // "extension scan running" flag is cleared.
-                                FinishScan(_serviceType);
+                                Finish();
                                 return;
                             }
 
@@ -119,7 +128,7 @@ namespace AntiLoggerScanner
                             {
                                 if (token.IsCancellationRequested)
                                 {
-                                    FinishScan(_serviceType);
+                                    Finish();
                                     return;
                                 }
 
@@ -132,7 +141,7 @@ namespace AntiLoggerScanner
                                     {
                                         if (token.IsCancellationRequested)
                                         {
-                                            FinishScan(_serviceType);
+                                            Finish();
                                             return;
                                         }
 
@@ -169,14 +178,18 @@ namespace AntiLoggerScanner
                         }
 
                         //call finish method from delegate
-                        FinishScan(_serviceType);
+                        Finish();
                     });
             }
             catch(Exception ex)
             {
-                // A failed scan reports finishing too, so the controller does not wait for it.
+                // A scan that fails before it reports finishing reports it here, so the controller
+                // does not wait for it.
                 _log?.Error("Error while scanning extensions", ex);
-                FinishScan(_serviceType);
+                if (!finished)
+                {
+                    FinishScan(_serviceType);
+                }
             }
         }
 
