@@ -176,8 +176,6 @@ public static class JsonHelper
                         }
                         else if (item.ValueKind == JsonValueKind.Object && item.TryGetProperty(subPropertyName, out var subElement) && subElement.ValueKind == JsonValueKind.String && subElement.GetString() == subPropertyValue)
                         {
-                            // If no item matches in the filter or raw-string branch, the path
-                            // selects nothing.
                             currentElement = item;
                             matched = true;
                             break;
@@ -185,6 +183,7 @@ public static class JsonHelper
                     }
                 }
 
+                // If no item matches in the filter or raw-string branch, the path selects nothing.
                 if (!matched)
                 {
                     return null;
