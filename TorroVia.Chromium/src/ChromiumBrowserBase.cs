@@ -203,18 +203,17 @@ namespace TorroVia.Chromium.Models
         }
 
         /// <summary>
-        /// Keeps the incoming version when the key has no DisplayVersion value, despite the local
-        /// variable name.
+        /// Keeps the incoming version when the key has no DisplayVersion value.
         /// </summary>
         private static string CheckForVersion(string browserVersion, RegistryKey key)
         {
             if (key != null)
             {
-                object installLocation = key.GetValue("DisplayVersion");
+                object displayVersion = key.GetValue("DisplayVersion");
 
-                if (installLocation != null)
+                if (displayVersion != null)
                 {
-                    browserVersion = installLocation.ToString();
+                    browserVersion = displayVersion.ToString();
                 }
             }
 
@@ -222,7 +221,7 @@ namespace TorroVia.Chromium.Models
         }
         #endregion Utility
 
-        #region ABrowserBase
+        #region BrowserBase
         public override string GetDefaultProfilesPath()
         {
             return Path.Combine(EnvironmentHelper.LoggedInLocalAppDataPath, _defaultUserDataPathPart);
@@ -416,7 +415,7 @@ namespace TorroVia.Chromium.Models
             return _cleaningStrategies;
         }
 
-        #endregion ABrowserBase
+        #endregion BrowserBase
 
         public ISettingFile GetLocalStateFile()
         {

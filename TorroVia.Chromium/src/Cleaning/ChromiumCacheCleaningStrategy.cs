@@ -50,10 +50,8 @@ namespace TorroVia.Chromium.Models.Cleaning
         {
             cleaningStrategies.Add(new FileCleaningStrategy(_browser, CleaningDataType, _profileFiles, _log));
             cleaningStrategies.Add(new FolderCleaningStrategy(_browser, CleaningDataType, _profileFolders, _log));
-            // The cast assumes a Chromium browser; any other browser type would throw a
-            // NullReferenceException here.
-            cleaningStrategies.Add(new BrowserFileCleaningStrategy(_browser, CleaningDataType, _browserFiles, (_browser as ChromiumBrowserBase).ProfilesPath, _log));
-            cleaningStrategies.Add(new BrowserFolderCleaningStrategy(_browser, CleaningDataType, _browserFolders, (_browser as ChromiumBrowserBase).ProfilesPath, _log));
+            cleaningStrategies.Add(new BrowserFileCleaningStrategy(_browser, CleaningDataType, _browserFiles, _browser.ProfilesPath, _log));
+            cleaningStrategies.Add(new BrowserFolderCleaningStrategy(_browser, CleaningDataType, _browserFolders, _browser.ProfilesPath, _log));
         }
 
         // Only cookie entries are ever listed for deletion; these parts have none to list.
