@@ -21,7 +21,7 @@ namespace TorroVia.Chromium.Models.Cleaning
         private static IAppSettings _appSettings;
 
         private static readonly CleaningTable[] _profileCookieTables = {
-            new (file:@"Network\Cookies", table: "cookies", whereClauseFormatter: GetCookieWhereClause)
+            new (file:@"Network\Cookies", table: "cookies", whereClauseProvider: GetCookieWhereClause)
         };
 
         public ChromiumCookieCleaningStrategy(ChromiumBrowserBase browser, IAbLog log, IAppSettings appSettings) : base(browser, CleaningDataType.Cookies, _profileCookieTables, log)

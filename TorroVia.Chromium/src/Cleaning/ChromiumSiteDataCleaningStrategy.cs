@@ -26,11 +26,11 @@ namespace TorroVia.Chromium.Models.Cleaning
         };
 
         /// <summary>
-        /// A null where-clause formatter means every row of the table is deleted.
+        /// A null where-clause provider means every row of the table is deleted.
         /// </summary>
         private static readonly CleaningTable[] _cleaningTables = {
-            new (file:"QuotaManager", table:"OriginInfoTable",whereClauseFormatter: null),
-            new (file:@"Origin Bound Certs",table:"channel_id", whereClauseFormatter: null)
+            new (file:"QuotaManager", table:"OriginInfoTable",whereClauseProvider: null),
+            new (file:@"Origin Bound Certs",table:"channel_id", whereClauseProvider: null)
         };
 
         #endregion File/ Folder/ CleaningTable Data

@@ -104,8 +104,7 @@ namespace TorroVia.Core.Models
 
             try
             {
-                var val = JsonHelper.GetValuesFromArray(LoadContent(), path, subPath);
-                return val;
+                return JsonHelper.GetValuesFromArray(LoadContent(), path, subPath);
 
             }
             catch (Exception ex)

@@ -64,7 +64,7 @@ namespace TorroVia.Core.Models
         private FileStream GetWriteStream(string path)
         {
             //we need that so many  tries as we might sometimes accidentely opens the file.
-            var timeout = 10;
+            var retries = 10;
             FileStream stream = null;
             do
             {
@@ -89,11 +89,11 @@ namespace TorroVia.Core.Models
                 }
                 // Leaves the loop as soon as a stream is open.
                 break;
-            } while (timeout-- > 0);
+            } while (retries-- > 0);
 
             // With the counter at 10 there are up to 11 tries 100 ms apart, about a second of
             // waiting. Only when every try fails does the counter end at -1.
-            if (timeout < 0)
+            if (retries < 0)
             {
                 _log?.Error($"Failed to get a write handle to {path}.");
                 return null;

@@ -15,9 +15,9 @@ namespace TorroVia.Core.Service
 
         private List<IBrowser> _browsers;
 
-        public ExtensionService(List<IExtension> extension, List<IBrowser> browsers)
+        public ExtensionService(List<IExtension> extensions, List<IBrowser> browsers)
         {
-            _extensions = extension;
+            _extensions = extensions;
             _browsers = browsers;
         }
 

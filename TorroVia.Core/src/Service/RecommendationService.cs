@@ -227,8 +227,7 @@ namespace TorroVia.Core.Service
                 case SettingType.TrackingPrevention:
                     return 2;
                 case SettingType.SessionStoreInterval:
-                    // 1800000 ms is 30 minutes.
-                    return 1800000;
+                    return (int)SessionStoreInterval.Long;
                 default:
                     return -1;
             }

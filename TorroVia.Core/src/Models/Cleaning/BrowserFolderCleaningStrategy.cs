@@ -26,10 +26,10 @@ namespace TorroVia.Core.Models.Cleaning
                 return all;
             }
 
-            foreach (var folderStrategie in _folderStrategies)
+            foreach (var folderStrategy in _folderStrategies)
             {
                 // Every folder is tried; a single failure makes the overall result false.
-                all &= ClearFolder(Path.Combine(_browserPath, folderStrategie.FolderName), folderStrategie.FolderStrategyType, _log);
+                all &= ClearFolder(Path.Combine(_browserPath, folderStrategy.FolderName), folderStrategy.FolderStrategyType, _log);
             }
 
             return all;
@@ -44,10 +44,10 @@ namespace TorroVia.Core.Models.Cleaning
                 return all;
             }
 
-            foreach (var folderStrategie in _folderStrategies)
+            foreach (var folderStrategy in _folderStrategies)
             {
                 // Stops at the first folder that is not clean.
-                if (!IsFolderClean(Path.Combine(_browserPath, folderStrategie.FolderName), folderStrategie.FolderStrategyType))
+                if (!IsFolderClean(Path.Combine(_browserPath, folderStrategy.FolderName), folderStrategy.FolderStrategyType))
                 {
                     return false;
                 }

@@ -11,13 +11,13 @@ namespace TorroVia.Core.Models.Cleaning
         public string TableName { get; }
         public Func<string> WhereClauseProvider { get; }
 
-        public CleaningTable(string file, string table, Func<string> whereClauseFormatter = null)
+        public CleaningTable(string file, string table, Func<string> whereClauseProvider = null)
         {
             DatabaseName = file;
             TableName = table;
             // The provider is a function, so the condition is built when it is called, not at
             // construction.
-            WhereClauseProvider = whereClauseFormatter;
+            WhereClauseProvider = whereClauseProvider;
         }
     }
 }

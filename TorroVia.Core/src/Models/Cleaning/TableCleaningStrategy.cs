@@ -101,8 +101,8 @@ namespace TorroVia.Core.Models.Cleaning
                         continue;
                     }
                     
-                    var sQuery = $"SELECT {columnName} FROM {table.TableName}" + GetWhereClause(table) + ";";
-                    result.AddRange(SqlHelper.EnumerateQueryResults<string>(fileName, sQuery, _log));
+                    var query = $"SELECT {columnName} FROM {table.TableName}" + GetWhereClause(table) + ";";
+                    result.AddRange(SqlHelper.EnumerateQueryResults<string>(fileName, query, _log));
                 }
             }
 
@@ -112,8 +112,8 @@ namespace TorroVia.Core.Models.Cleaning
         protected bool IsTableEmpty(CleaningTable table, string profileDirectory)
         {
             // Uses the same filter as ClearTable, so the check and the delete cover the same rows.
-            string sQuery = "SELECT * FROM " + table.TableName + GetWhereClause(table);
-            return !SqlHelper.QueryHasRecords(Path.Combine(profileDirectory, table.DatabaseName), sQuery, _log);
+            string query = "SELECT * FROM " + table.TableName + GetWhereClause(table);
+            return !SqlHelper.QueryHasRecords(Path.Combine(profileDirectory, table.DatabaseName), query, _log);
         }
         
         protected bool ClearTable(CleaningTable table, string profileDirectory)
@@ -127,8 +127,8 @@ namespace TorroVia.Core.Models.Cleaning
             }
             
             // VACUUM runs after the delete and rewrites the database file.
-            string sQuery = "DELETE FROM " + table.TableName + GetWhereClause(table) + "; VACUUM;";
-            return SqlHelper.ExecuteNoQuerySqlCommand(fileName, sQuery, _log, false) >= 0;
+            string sql = "DELETE FROM " + table.TableName + GetWhereClause(table) + "; VACUUM;";
+            return SqlHelper.ExecuteNoQuerySqlCommand(fileName, sql, _log, false) >= 0;
         }
 
         private string GetWhereClause(CleaningTable table)

@@ -25,11 +25,10 @@ namespace TorroVia.Core.Models.Extensions
         /// </summary>
         public bool IsExtensionActive(string extensionId, bool checkForAllProfiles)
         {
-            var installed = false;
+            var active = false;
             foreach (var profile in _browser.GetProfiles())
             {
-                var extensionInfoProvider = profile as IExtensionInfoProvider;
-                if (extensionInfoProvider != null)
+                if (profile is IExtensionInfoProvider extensionInfoProvider)
                 {
                     if (!extensionInfoProvider.IsExtensionActive(extensionId))
                     {
@@ -40,11 +39,11 @@ namespace TorroVia.Core.Models.Extensions
                         continue;
                     }
 
-                    installed = true;
+                    active = true;
                 }
             }
 
-            return installed;
+            return active;
         }
 
         /// <summary>
