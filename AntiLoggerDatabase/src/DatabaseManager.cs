@@ -10,12 +10,12 @@ namespace AntiLoggerDatabase
     //Database class
     public class DatabaseManager
     {
-        //Standrd database name
-        private const string db_file = "resources.db";
+        //Standard database name
+        private const string _dbFileName = "resources.db";
         //Log manager object
         private readonly IAbLog _log;
 
-        //Database connectio object
+        //Database connection object
         SQLiteConnection dbConnection;
         //Database path string
         string dbPath;
@@ -26,7 +26,7 @@ namespace AntiLoggerDatabase
         {
             this._log = log;
             // The given folder is combined with the fixed database file name.
-            this.dbPath = Path.Combine(dbPath, db_file);
+            this.dbPath = Path.Combine(dbPath, _dbFileName);
         }
 
         //Private function for connecting to database
