@@ -189,11 +189,9 @@ namespace WelraLor.Model
 
                     return trigger;
                 }
-                else if (timeTrigger is DailyTimeTrigger)
+                else if (timeTrigger is DailyTimeTrigger dailyTimeTrigger)
                 {
                     var trigger = new DailyTrigger();
-
-                    var dailyTimeTrigger = timeTrigger as DailyTimeTrigger;
 
                     trigger.StartBoundary = timeTrigger.Start;
                     trigger.DaysInterval  = dailyTimeTrigger.DaysInterval;
@@ -205,11 +203,9 @@ namespace WelraLor.Model
 
                     return trigger;
                 }
-                else if (timeTrigger is WeeklyTimeTrigger)
+                else if (timeTrigger is WeeklyTimeTrigger weeklyTimeTrigger)
                 {
                     var trigger = new WeeklyTrigger();
-
-                    var weeklyTimeTrigger = timeTrigger as WeeklyTimeTrigger;
 
                     trigger.StartBoundary = timeTrigger.Start;
                     trigger.WeeksInterval = weeklyTimeTrigger.WeeksInterval;
@@ -223,11 +219,9 @@ namespace WelraLor.Model
 
                     return trigger;
                 }
-                else if (timeTrigger is MonthlyTimeTrigger)
+                else if (timeTrigger is MonthlyTimeTrigger monthlyTimeTrigger)
                 {
                     var trigger = new MonthlyTrigger();
-
-                    var monthlyTimeTrigger = timeTrigger as MonthlyTimeTrigger;
 
                     trigger.StartBoundary        = timeTrigger.Start;
                     trigger.MonthsOfYear         = ConvertMonth(monthlyTimeTrigger.Month);
@@ -252,11 +246,9 @@ namespace WelraLor.Model
 
                     return trigger;
                 }
-                else if (timeTrigger is MonthlyDayOfWeekTimeTrigger)
+                else if (timeTrigger is MonthlyDayOfWeekTimeTrigger monthlyDoWTrigger)
                 {
                     var trigger = new MonthlyDOWTrigger();
-
-                    var monthlyDoWTrigger = timeTrigger as MonthlyDayOfWeekTimeTrigger;
 
                     trigger.StartBoundary = timeTrigger.Start;
                     trigger.MonthsOfYear  = ConvertMonth(monthlyDoWTrigger.Month);
@@ -286,43 +278,43 @@ namespace WelraLor.Model
                 return DaysOfTheWeek.AllDays;
             }
 
-            DaysOfTheWeek dow = 0;
+            DaysOfTheWeek daysOfTheWeek = 0;
             if ((weekdays & WeekDay.Monday) != 0)
             {
-                dow |= DaysOfTheWeek.Monday;
+                daysOfTheWeek |= DaysOfTheWeek.Monday;
             }
 
             if ((weekdays & WeekDay.Tuesday) != 0)
             {
-                dow |= DaysOfTheWeek.Tuesday;
+                daysOfTheWeek |= DaysOfTheWeek.Tuesday;
             }
 
             if ((weekdays & WeekDay.Wednesday) != 0)
             {
-                dow |= DaysOfTheWeek.Wednesday;
+                daysOfTheWeek |= DaysOfTheWeek.Wednesday;
             }
 
             if ((weekdays & WeekDay.Thursday) != 0)
             {
-                dow |= DaysOfTheWeek.Thursday;
+                daysOfTheWeek |= DaysOfTheWeek.Thursday;
             }
 
             if ((weekdays & WeekDay.Friday) != 0)
             {
-                dow |= DaysOfTheWeek.Friday;
+                daysOfTheWeek |= DaysOfTheWeek.Friday;
             }
 
             if ((weekdays & WeekDay.Saturday) != 0)
             {
-                dow |= DaysOfTheWeek.Saturday;
+                daysOfTheWeek |= DaysOfTheWeek.Saturday;
             }
 
             if ((weekdays & WeekDay.Sunday) != 0)
             {
-                dow |= DaysOfTheWeek.Sunday;
+                daysOfTheWeek |= DaysOfTheWeek.Sunday;
             }
 
-            return dow;
+            return daysOfTheWeek;
         }
 
         /// <summary>
@@ -335,68 +327,68 @@ namespace WelraLor.Model
                 return MonthsOfTheYear.AllMonths;
             }
 
-            MonthsOfTheYear moy = 0;
+            MonthsOfTheYear monthsOfTheYear = 0;
             if ((month & Month.January) != 0)
             {
-                moy |= MonthsOfTheYear.January;
+                monthsOfTheYear |= MonthsOfTheYear.January;
             }
 
             if ((month & Month.February) != 0)
             {
-                moy |= MonthsOfTheYear.February;
+                monthsOfTheYear |= MonthsOfTheYear.February;
             }
 
             if ((month & Month.March) != 0)
             {
-                moy |= MonthsOfTheYear.March;
+                monthsOfTheYear |= MonthsOfTheYear.March;
             }
 
             if ((month & Month.April) != 0)
             {
-                moy |= MonthsOfTheYear.April;
+                monthsOfTheYear |= MonthsOfTheYear.April;
             }
 
             if ((month & Month.May) != 0)
             {
-                moy |= MonthsOfTheYear.May;
+                monthsOfTheYear |= MonthsOfTheYear.May;
             }
 
             if ((month & Month.June) != 0)
             {
-                moy |= MonthsOfTheYear.June;
+                monthsOfTheYear |= MonthsOfTheYear.June;
             }
 
             if ((month & Month.July) != 0)
             {
-                moy |= MonthsOfTheYear.July;
+                monthsOfTheYear |= MonthsOfTheYear.July;
             }
 
             if ((month & Month.August) != 0)
             {
-                moy |= MonthsOfTheYear.August;
+                monthsOfTheYear |= MonthsOfTheYear.August;
             }
 
             if ((month & Month.September) != 0)
             {
-                moy |= MonthsOfTheYear.September;
+                monthsOfTheYear |= MonthsOfTheYear.September;
             }
 
             if ((month & Month.October) != 0)
             {
-                moy |= MonthsOfTheYear.October;
+                monthsOfTheYear |= MonthsOfTheYear.October;
             }
 
             if ((month & Month.November) != 0)
             {
-                moy |= MonthsOfTheYear.November;
+                monthsOfTheYear |= MonthsOfTheYear.November;
             }
 
             if ((month & Month.December) != 0)
             {
-                moy |= MonthsOfTheYear.December;
+                monthsOfTheYear |= MonthsOfTheYear.December;
             }
 
-            return moy;
+            return monthsOfTheYear;
         }
 
         /// <summary>
@@ -410,33 +402,33 @@ namespace WelraLor.Model
                 return WhichWeek.AllWeeks;
             }
 
-            WhichWeek ww = 0;
+            WhichWeek weeks = 0;
             if ((monthWeek & MonthWeek.First) != 0)
             {
-                ww |= WhichWeek.FirstWeek;
+                weeks |= WhichWeek.FirstWeek;
             }
 
             if ((monthWeek & MonthWeek.Second) != 0)
             {
-                ww |= WhichWeek.SecondWeek;
+                weeks |= WhichWeek.SecondWeek;
             }
 
             if ((monthWeek & MonthWeek.Third) != 0)
             {
-                ww |= WhichWeek.ThirdWeek;
+                weeks |= WhichWeek.ThirdWeek;
             }
 
             if ((monthWeek & MonthWeek.Fourth) != 0)
             {
-                ww |= WhichWeek.FourthWeek;
+                weeks |= WhichWeek.FourthWeek;
             }
 
             if ((monthWeek & MonthWeek.Last) != 0)
             {
-                ww |= WhichWeek.LastWeek;
+                weeks |= WhichWeek.LastWeek;
             }
 
-            return ww;
+            return weeks;
         }
 
         private static void AddTask(string name, string folder, string author, string description, Trigger trigger, Action action, bool higherRights,

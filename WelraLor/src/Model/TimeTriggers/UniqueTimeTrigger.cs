@@ -9,7 +9,7 @@ namespace WelraLor.Model.TimeTriggers
     public class UniqueTimeTrigger : ITimeTrigger
     {
         /// <summary>
-        /// This flag should be enabled for long time tasks, because the task will be stoped for crashes or power off
+        /// This flag should be enabled for long time tasks, because the task will be stopped for crashes or power off
         /// True is default
         /// </summary>
         public bool IfMissedRunAsSoonAsPossible { get; set; } = true;
