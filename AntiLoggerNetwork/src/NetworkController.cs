@@ -143,7 +143,7 @@ namespace AntiLoggerNetwork
                 {
                     // The request gives up after 15000, which is the timeout passed to
                     // PostRequest.
-                    var response = await AbCommons.Helper.InternetHelper.PostRequest(WhitelistServerSetting.Resolve(_whitelistProposalUrl), postData, 15000);
+                    var response = await InternetHelper.PostRequest(WhitelistServerSetting.Resolve(_whitelistProposalUrl), postData, 15000);
                     _log?.Info(processName + " was successfully proposed to the whitelist");
                     _log?.Info("Server Response: " + response);
                 }

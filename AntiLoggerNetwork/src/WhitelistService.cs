@@ -41,10 +41,8 @@ namespace AntiLoggerNetwork
                 {
                     // Uses the system proxy with the current user's credentials so the download
                     // also works behind authenticating proxies.
-                    var proxy = WebRequest.DefaultWebProxy;
-
                     webClient.Credentials = CredentialCache.DefaultCredentials;
-                    webClient.Proxy = proxy;
+                    webClient.Proxy = WebRequest.DefaultWebProxy;
                     downloadString = webClient.DownloadString(WhitelistServerSetting.Resolve(_whitelistUrl));
                 }
             }
