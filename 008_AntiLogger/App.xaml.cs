@@ -150,7 +150,7 @@ namespace AntiLogger
             _backgroundScanController = new BackgroundScanController(AppInformation, Log, new BackgroundScanConfiguration
             {
                 Whitelist = Whitelist,
-                ScanIntervall = BackgroundScanInterval,
+                ScanInterval = BackgroundScanInterval,
                 IncludeLoggers = true,
                 IncludeClipboard = true,
                 IncludeCertificates = true

@@ -13,7 +13,7 @@ namespace AntiLoggerBackgroundScanner
         public EntryFoundInBackground BackgroundScanFinished;
         public ProgressUpdate UpdateBackgroundProgress;
         private readonly AntiLoggerScanner.ScanController _scanController;
-        private readonly System.Timers.Timer _aTimer;
+        private readonly System.Timers.Timer _timer;
         private readonly BackgroundScanConfiguration _config;
         // Timed and on-demand scans start, and their threads add entries, under this lock.
         private readonly object _scanLock = new object();
@@ -33,12 +33,12 @@ namespace AntiLoggerBackgroundScanner
             _config = config ?? throw new ArgumentNullException("Background Scan Configuration is null");
 
             Entries = new List<ThreatEntry>();
-            _aTimer = new System.Timers.Timer();
-            _aTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnTimedEvent);
+            _timer = new System.Timers.Timer();
+            _timer.Elapsed += new System.Timers.ElapsedEventHandler(OnTimedEvent);
             // System.Timers.Timer.Interval is in milliseconds; a zero or negative span falls back
             // to 10000 ms.
-            _aTimer.Interval = config.ScanIntervall.Ticks <= 0 ? 10000 : config.ScanIntervall.TotalMilliseconds;
-            _aTimer.Enabled = true;
+            _timer.Interval = config.ScanInterval.Ticks <= 0 ? 10000 : config.ScanInterval.TotalMilliseconds;
+            _timer.Enabled = true;
         }
 
         private void UpdateProgress(int percent)
@@ -53,9 +53,9 @@ namespace AntiLoggerBackgroundScanner
                 Entries.Clear();
                 // The timer is paused so a timed scan cannot start while this on-demand scan
                 // starts; it restarts only if GetThreats returns without throwing.
-                _aTimer.Stop();
+                _timer.Stop();
                 _scanController.GetThreats(_config.IncludeLoggers, _config.IncludeClipboard, _config.IncludeCertificates);
-                _aTimer.Start();
+                _timer.Start();
             }
         }
 
@@ -91,8 +91,8 @@ namespace AntiLoggerBackgroundScanner
         {
             // After Close and Dispose the timer cannot be restarted; a later Scan call would fail
             // at Start.
-            _aTimer.Close();
-            _aTimer.Dispose();
+            _timer.Close();
+            _timer.Dispose();
         }
     }
 }

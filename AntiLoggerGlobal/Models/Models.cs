@@ -42,7 +42,7 @@ namespace AntiLoggerGlobal.Models
     public class BackgroundScanConfiguration
     {
         public Whitelist Whitelist { get; set; }
-        public TimeSpan ScanIntervall { get; set; }
+        public TimeSpan ScanInterval { get; set; }
         public bool IncludeLoggers { get; set; }
         public bool IncludeClipboard { get; set; }
         public bool IncludeCertificates { get; set; }
