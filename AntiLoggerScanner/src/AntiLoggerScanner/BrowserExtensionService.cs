@@ -37,9 +37,9 @@ namespace AntiLoggerScanner
         /// </summary>
         private readonly Dispatcher _dispatcher;
         /// <summary>
-        /// Supported browser
+        /// Supported browsers
         /// </summary>
-        private readonly IEnumerable<IBrowser> _supportedBrowser;
+        private readonly IEnumerable<IBrowser> _supportedBrowsers;
         /// <summary>
         /// List of extension ids
         /// </summary>
@@ -65,7 +65,7 @@ namespace AntiLoggerScanner
         {
             // The browsers are kept as given. Only the installed ones are picked per scan.
             _log = log;
-            _supportedBrowser = supportedBrowsers;
+            _supportedBrowsers = supportedBrowsers;
             // Captures the dispatcher of the constructing thread, so this service must be built on
             // the UI thread for FoundEntry to run there.
             _dispatcher = Dispatcher.CurrentDispatcher;
@@ -105,7 +105,7 @@ namespace AntiLoggerScanner
 
                         // This is a lazy query, so each later Count() re-runs IsInstalled on every
                         // browser.
-                        IEnumerable<IBrowser> browsers = _supportedBrowser.Where(x => x.IsInstalled());
+                        IEnumerable<IBrowser> browsers = _supportedBrowsers.Where(x => x.IsInstalled());
                         int i = 0;
 
                         //iterate through all installed browsers to check for extensions installed

@@ -62,15 +62,15 @@ namespace AntiLoggerGlobal.Imports
 
         internal static string ReadString(this System.Diagnostics.Process process, IntPtr baseAddress, int size)
         {
-            Byte[] data = (process.ReadBytes(baseAddress, size));
+            Byte[] data = process.ReadBytes(baseAddress, size);
             string result = Encoding.ASCII.GetString(data);
             // The text is cut at the first NUL. Bytes outside ASCII decode as '?'.
-            int whitePosition = result.IndexOf('\0');
-            if (whitePosition < 0)
+            int nulPosition = result.IndexOf('\0');
+            if (nulPosition < 0)
             {
                 return result;
             }
-            return result.Substring(0, whitePosition);
+            return result.Substring(0, nulPosition);
         }
 
     }

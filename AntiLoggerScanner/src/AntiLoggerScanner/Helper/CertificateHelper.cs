@@ -41,17 +41,14 @@ namespace AntiLoggerScanner.Helper
             {
                 string filename = process.MainModule.FileName;
 
-                bool issuer = false;
-
-                Helper.CertificateHelper certificateHelper = new Helper.CertificateHelper(_log);
-                using X509Certificate2 cert = certificateHelper.GetCertificate(filename);
+                using X509Certificate2 cert = GetCertificate(filename);
                 // Subject equal to issuer means the certificate is self-issued; such a certificate
                 // is treated as untrusted even when Verify succeeds.
-                issuer = cert.SubjectName.RawData.SequenceEqual(cert.IssuerName.RawData);
+                bool selfIssued = cert.SubjectName.RawData.SequenceEqual(cert.IssuerName.RawData);
 
                 // Verify builds a chain with default policy, so an expired or unchained
                 // certificate also yields false here.
-                if (!cert.Verify() || issuer)
+                if (!cert.Verify() || selfIssued)
                 {
                     return false;
                 }
@@ -88,33 +85,33 @@ namespace AntiLoggerScanner.Helper
             // empty too.
             foreach (var item in errors)
             {
-                CertificateGap cg = new CertificateGap();
-                cg.StatusFlag = item.Status;
-                cg.Message = item.Status + " - " + item.StatusInformation;
+                CertificateGap gap = new CertificateGap();
+                gap.StatusFlag = item.Status;
+                gap.Message = item.Status + " - " + item.StatusInformation;
 
                 // Each status element carries one flag, so equality checks classify it; anything
                 // unlisted but not NoError falls through to Low.
                 if (item.Status == X509ChainStatusFlags.ExplicitDistrust || item.Status == X509ChainStatusFlags.Revoked ||
                 item.Status == X509ChainStatusFlags.UntrustedRoot)
                 {
-                    cg.Potential = ThreatClassification.High;
+                    gap.Potential = ThreatClassification.High;
                 }
                 else if (item.Status == X509ChainStatusFlags.CtlNotSignatureValid || item.Status == X509ChainStatusFlags.Cyclic ||
                     item.Status == X509ChainStatusFlags.CtlNotValidForUsage || item.Status == X509ChainStatusFlags.NotSignatureValid ||
                     item.Status == X509ChainStatusFlags.NotValidForUsage)
                 {
-                    cg.Potential = ThreatClassification.Medium;
+                    gap.Potential = ThreatClassification.Medium;
                 }
                 else if (item.Status != X509ChainStatusFlags.NoError)
                 {
-                    cg.Potential = ThreatClassification.Low;
+                    gap.Potential = ThreatClassification.Low;
                 }
                 else
                 {
-                    cg.Potential = ThreatClassification.None;
+                    gap.Potential = ThreatClassification.None;
                 }
 
-                gaps.Add(cg);
+                gaps.Add(gap);
             }
 
             return gaps;
