@@ -18,8 +18,7 @@ namespace AntiLogger.View.Views
         }
 
         /// <summary>
-        /// The check reads the sender's Visibility property rather than the new value in e, so only
-        /// an explicit Visible setting starts the animation; anything else stops it.
+        /// The animation plays while the empty-list panel is visible and stops when it is hidden.
         /// </summary>
         private void Grid_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
@@ -62,11 +61,6 @@ namespace AntiLogger.View.Views
         {
             // WPF bug: Button remains Visually checked if IgnoreChecked click event is called, this removes the check state again
             ((System.Windows.Controls.Primitives.ToggleButton)sender).IsChecked = false;
-        }
-
-        private void Grid_IsVisibleChanged_1(object sender, DependencyPropertyChangedEventArgs e)
-        {
-
         }
     }
 }

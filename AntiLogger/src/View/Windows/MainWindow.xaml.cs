@@ -207,7 +207,7 @@ namespace AntiLogger.View.Windows
             // The commands are attached to the sender's own Notification instance, not a copy.
             notification.ActionCommand = new RelayCommand(CloseExtendedNotificationPopup);
             notification.DeleteCommand = new RelayCommand(DeleteNotification);
-            this.ExtendedNotificationPopup.DataContext = (Notification)arg1;
+            this.ExtendedNotificationPopup.DataContext = notification;
 
             ((Storyboard)Application.Current.MainWindow.Resources["ShowExtendedNotification"]).Begin();
         }
@@ -226,9 +226,9 @@ namespace AntiLogger.View.Windows
 
             // The popup is closed first, which unmarks the item, and only then is the item removed
             // from the lists.
-            AntiLogger.Model.Mediator.Mediator.Instance.NotifyColleagues(AntiLogger.Model.Mediator.MediatorToken.CloseExtendedNotification, (Notification)obj);
+            AntiLogger.Model.Mediator.Mediator.Instance.NotifyColleagues(AntiLogger.Model.Mediator.MediatorToken.CloseExtendedNotification, obj);
 
-            AntiLogger.Model.Mediator.Mediator.Instance.NotifyColleagues(AntiLogger.Model.Mediator.MediatorToken.RemoveNotification, (Notification)obj);
+            AntiLogger.Model.Mediator.Mediator.Instance.NotifyColleagues(AntiLogger.Model.Mediator.MediatorToken.RemoveNotification, obj);
         }
 
         private void CloseExtendedNotification(object arg1, object arg2)
@@ -305,13 +305,13 @@ namespace AntiLogger.View.Windows
                     // ensures.
                     if (PageSwitcher.ActualPage.GetType() == typeof(Views.ThreatItemView))
                     {
-                        var threatTitle = (((ThreatItemViewModel)((Views.ThreatItemView)this.PageSwitcher.ActualPage).DataContext).Entry);
-                        newView.DataContext = new FAQViewModel(threatTitle);
+                        var threat = (((ThreatItemViewModel)((Views.ThreatItemView)this.PageSwitcher.ActualPage).DataContext).Entry);
+                        newView.DataContext = new FAQViewModel(threat);
                     }
                     else if (PageSwitcher.ActualPage.GetType() == typeof(Views.SettingsView))
                     {
-                        var threatTitle = (((SettingsViewModel)((Views.SettingsView)this.PageSwitcher.ActualPage).DataContext).Threat);
-                        newView.DataContext = new FAQViewModel(threatTitle);
+                        var threat = (((SettingsViewModel)((Views.SettingsView)this.PageSwitcher.ActualPage).DataContext).Threat);
+                        newView.DataContext = new FAQViewModel(threat);
                     }
                     else if (parameter != null && parameter.GetType() == typeof(ThreatEntry))
                     {
@@ -348,13 +348,13 @@ namespace AntiLogger.View.Windows
                     newView = new Views.SettingsView();
                     if (PageSwitcher.ActualPage.GetType() == typeof(Views.ThreatItemView))
                     {
-                        var threatTitle = (((ThreatItemViewModel)((Views.ThreatItemView)this.PageSwitcher.ActualPage).DataContext).Entry);
-                        newView.DataContext = new SettingsViewModel(threatTitle);
+                        var threat = (((ThreatItemViewModel)((Views.ThreatItemView)this.PageSwitcher.ActualPage).DataContext).Entry);
+                        newView.DataContext = new SettingsViewModel(threat);
                     }
                     else if (PageSwitcher.ActualPage.GetType() == typeof(Views.FAQView))
                     {
-                        var threatTitle = (((FAQViewModel)((Views.FAQView)this.PageSwitcher.ActualPage).DataContext).Threat);
-                        newView.DataContext = new SettingsViewModel(threatTitle);
+                        var threat = (((FAQViewModel)((Views.FAQView)this.PageSwitcher.ActualPage).DataContext).Threat);
+                        newView.DataContext = new SettingsViewModel(threat);
                     }
                     else if (parameter != null && parameter.GetType() == typeof(ThreatEntry))
                     {

@@ -7,7 +7,7 @@ using System.Windows.Input;
 namespace AntiLogger.ViewModel.Commands
 {
     /// <summary>
-    /// Behaviour for minimizing the application
+    /// Behaviour for hiding the application to the tray
     /// </summary>
     public class HideApplicationCommand : ICommand
     {

@@ -29,7 +29,7 @@ namespace AntiLogger.ViewModel.Commands
         {
             // False while minimized; WPF rechecks this whenever it requeries commands, as it does
             // when the restored window is activated.
-            return Application.Current.MainWindow.WindowState != WindowState.Minimized ? true : false;
+            return Application.Current.MainWindow.WindowState != WindowState.Minimized;
         }
 
         public event EventHandler CanExecuteChanged

@@ -408,7 +408,7 @@ namespace AntiLogger.ViewModel.ViewModels
                     }
 
                     if (_blockedCollection.Any(
-                        x => ((ThreatEntry)x).Path.Equals(((ThreatEntry)entry).Path, StringComparison.OrdinalIgnoreCase)))
+                        x => x.Path.Equals(((ThreatEntry)entry).Path, StringComparison.OrdinalIgnoreCase)))
                     {
                         return;
                     }
@@ -489,7 +489,7 @@ namespace AntiLogger.ViewModel.ViewModels
                 foreach (var bEntry in _blocklistHelper.GetBlockedEntries())
                 {
                     if (_blockedCollection
-                        .Any(x => ((ThreatEntry)x).Path.Equals(bEntry.Path, StringComparison.OrdinalIgnoreCase)))
+                        .Any(x => x.Path.Equals(bEntry.Path, StringComparison.OrdinalIgnoreCase)))
                     {
                         continue;
                     }
@@ -722,7 +722,7 @@ namespace AntiLogger.ViewModel.ViewModels
                     }
                 });
             }
-            if (_blockedCollection.Any(x => ((ThreatEntry)x).Path.Equals(((ThreatEntry)entry).Path, StringComparison.OrdinalIgnoreCase)))
+            if (_blockedCollection.Any(x => x.Path.Equals(((ThreatEntry)entry).Path, StringComparison.OrdinalIgnoreCase)))
             {
                 _dispatcher.Invoke(() =>
                 {
@@ -730,7 +730,7 @@ namespace AntiLogger.ViewModel.ViewModels
                     var any = false;
                     for (var i = 0; i < _blockedCollection.Count; i++)
                     {
-                        if (!((ThreatEntry)_blockedCollection[i]).Path.Equals(((ThreatEntry)entry).Path, StringComparison.OrdinalIgnoreCase))
+                        if (!_blockedCollection[i].Path.Equals(((ThreatEntry)entry).Path, StringComparison.OrdinalIgnoreCase))
                             continue;
                         any = true;
                         index = i;
@@ -842,7 +842,7 @@ namespace AntiLogger.ViewModel.ViewModels
                         foreach (var bEntry in _blockList)
                         {
                             if (!_blockedCollection
-                                .Any(x => ((ThreatEntry)x).Path.Equals(bEntry.Path, StringComparison.OrdinalIgnoreCase)))
+                                .Any(x => x.Path.Equals(bEntry.Path, StringComparison.OrdinalIgnoreCase)))
                             {
                                 bEntry.PropertyChanged += ThreatEntry_PropertyChanged;
                                 _blockedCollection.Add(bEntry);
@@ -959,7 +959,7 @@ namespace AntiLogger.ViewModel.ViewModels
         /// </summary>
         private void ThreatListChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (sender as ObservableCollection<ThreatEntry> != null && ((ObservableCollection<ThreatEntry>) sender).Count > 0)
+            if (sender is ObservableCollection<ThreatEntry> entries && entries.Count > 0)
                 _dispatcher.Invoke(() =>
                 {
                     EmptyThreatListVisibility = Visibility.Collapsed;
@@ -975,7 +975,7 @@ namespace AntiLogger.ViewModel.ViewModels
 
         private void BlockedListChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (sender as ObservableCollection<BlockedEntry> != null && ((ObservableCollection<BlockedEntry>) sender).Count > 0)
+            if (sender is ObservableCollection<BlockedEntry> entries && entries.Count > 0)
                 _dispatcher.Invoke(() =>
                 {
                     EmptyBlockedListVisibility = Visibility.Collapsed;
@@ -991,7 +991,7 @@ namespace AntiLogger.ViewModel.ViewModels
 
         private void IgnoredListChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (sender as ObservableCollection<ThreatEntry> != null && ((ObservableCollection<ThreatEntry>) sender).Count > 0)
+            if (sender is ObservableCollection<ThreatEntry> entries && entries.Count > 0)
                 _dispatcher.Invoke(() =>
                 {
                     EmptyIgnoredListVisibility = Visibility.Collapsed;
@@ -1007,17 +1007,17 @@ namespace AntiLogger.ViewModel.ViewModels
 #endregion
 #region Views
 
-        private void ChangeView(object mView, object obj2)
+        private void ChangeView(object view, object obj2)
         {
             // The same view is not pushed twice in a row. Repeated requests therefore do not stack
             // up entries that "back" would have to step through.
-            if (ViewHistory.Last.Value != (MediatorView) mView)
-                ViewHistory.AddLast((MediatorView) mView);
+            if (ViewHistory.Last.Value != (MediatorView) view)
+                ViewHistory.AddLast((MediatorView) view);
 
             // The history is updated before this type check, so a null or other object already
             // fails at the cast above.
-            if (mView != null && mView.GetType() == typeof(MediatorView))
-                ViewChanged?.Invoke((MediatorView) mView, obj2);
+            if (view != null && view.GetType() == typeof(MediatorView))
+                ViewChanged?.Invoke((MediatorView) view, obj2);
         }
 
         /// <summary>

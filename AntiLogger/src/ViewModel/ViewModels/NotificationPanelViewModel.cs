@@ -171,7 +171,6 @@ namespace AntiLogger.ViewModel.ViewModels{
                     throw new NullReferenceException((string)App.Current.Resources["AntiLogger.Messages.Errors.Notifications.NullNotification"]);
                 }
 
-                Guid id = notification.Id;
                 _dispatcher.Invoke(new Action(() => {
                     if (Notifications.Count == 0 || Notifications.All(x => x.Id != notification.Id)) {
                         notification.PropertyChanged += notificationChanged;

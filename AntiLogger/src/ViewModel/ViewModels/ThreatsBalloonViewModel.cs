@@ -18,8 +18,8 @@ namespace AntiLogger.ViewModel.ViewModels {
 
         public ThreatsBalloonViewModel(List<ThreatEntry> unhandledEntries) {
             UnhandledThreats = new ObservableCollection<ThreatEntry>();
-            foreach (ThreatEntry te in unhandledEntries) {
-                UnhandledThreats.Add(te); 
+            foreach (ThreatEntry entry in unhandledEntries) {
+                UnhandledThreats.Add(entry); 
             }
 
             OpenAppCommand = new RelayCommand(OpenApp);
